@@ -1,0 +1,47 @@
+using System;
+using System.Data.Common;
+using BrataVio;
+
+namespace OblaLor.Connections.ConcreteConnections
+{
+   /// <summary>
+   /// Access connection over OLE DB with the Jet 4.0 provider; Location is the database file path.
+   /// </summary>
+   class MSAccessConnection:ADBConnection
+   { 
+       protected override N49AbstractConnection GetNewConnection()
+        {
+            
+            string connectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + this.ConnectionInfo.Location + ";";
+            // The password clause is only added when a password is set, so open databases get no
+            // password key.
+            if (!this.ConnectionInfo.Password.Equals(string.Empty))
+            {
+                connectionString += "Jet OLEDB:Database Password=" + this.ConnectionInfo.Password + ";";
+            }
+            Connection = new OLE.OLEConnection(connectionString);
+            ((OLE.OLEConnection)Connection).OpenConnectionObject();
+
+            return Connection;
+
+        }
+
+        public override bool TableExists(string strTableName)
+        {
+            IDataSet ds;
+            // Single quotes are doubled so a name containing one stays inside the literal; a null
+            // name becomes an empty search.
+            string strquery = "SELECT * FROM sysobjects Where name = '" + (strTableName ?? string.Empty).Replace("'", "''") + "' ";
+            ds = OpenQuery((Query)strquery);
+            return (ds.RecordCount > 0);
+        }
+
+        public override  DBConnectionType ConnectionType 
+        {
+	        get 
+	        { 
+		        return  DBConnectionType.OLE;
+	        }
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+
+namespace OblaLor.QueryBuilder
+{
+	public class InsertQuery : N49AbstractQuery
+	{
+		public InsertQuery()
+		{
+		}
+
+
+		
+
+		public override string GetQueryString(string strTableName, DataParamList Params, WhereConditionList WhereConditions)
+		{
+			if ( strTableName == "" )
+			{
+				throw new Exception ("Table name cannot be blank.");
+			}
+			string strQuery = "";
+
+			strQuery = cINSERT;
+			strQuery += strTableName;
+			
+			if ( Params[0].ColumnName != "" )
+			{
+				strQuery += "(";						
+					
+				for ( int i = 0; i < Params.Count; i ++ )
+				{
+					if ( i > 0 )
+					{
+						strQuery += ", ";
+					}
+					if ( Params[i].ColumnName == "" )
+					{
+						throw new Exception("Parameter's ColumnName is blank");					
+					}
+
+					strQuery += "'";
+					strQuery += Params[i].ColumnName;
+					strQuery += "'";
+				}
+				strQuery += ")";
+			}
+			strQuery += cVALUES;
+			strQuery += "(";
+			for ( int i = 0; i < Params.Count; i ++ )
+			{
+				if ( i > 0 )
+				{
+					strQuery += ", ";
+				}
+				if ( ( Params[i].DataType == System.TypeCode.String || Params[i].DataType == System.TypeCode.Char )
+					&& Params[i].ColumnData == null )
+				{
+					throw new Exception("Parameter value is null");						
+				}
+				
+				
+				if ( Params[i].DataType == System.TypeCode.String || Params[i].DataType == System.TypeCode.Char)
+				{
+					strQuery += "'";
+				}
+
+				strQuery += FormatValue(Params[i].ColumnData, Params[i].DataType).Replace("'", "''");
+					
+				if ( Params[i].DataType == System.TypeCode.String || Params[i].DataType == System.TypeCode.Char)
+				{
+					strQuery += "'";
+				}
+				
+			}
+			strQuery += ")";
+
+
+			return strQuery;
+		}
+
+		private static string FormatValue(object objValue, TypeCode eDataType)
+		{
+			switch (eDataType)
+			{
+				case TypeCode.Empty:
+				case TypeCode.Object:
+				case TypeCode.DBNull:
+				case TypeCode.String:
+				case TypeCode.Char:
+					return objValue.ToString();
+				default:
+					return Convert.ChangeType(objValue, eDataType).ToString();
+			}
+		}
+	}
+}

@@ -1,0 +1,5 @@
+namespace LorraTo.Bridges.Constants {
+	class BridgeConstants {
+		public const string TransformFolder = "Transforms";
+	}
+}

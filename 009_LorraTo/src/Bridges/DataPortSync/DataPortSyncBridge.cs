@@ -1,0 +1,6 @@
+namespace LorraTo.Bridges.DataPortSync
+{
+    internal class DataPortSyncBridge
+    {
+    }
+}

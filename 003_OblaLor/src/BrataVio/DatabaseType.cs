@@ -14,6 +14,16 @@ namespace BrataVio
 		/// SQL Server.
 		/// </summary>
         MSSQL = 2,
+
+		/// <summary>
+		/// SQL Server (same as MSSQL).
+		/// </summary>
+        SQLServer = MSSQL,
+
+		/// <summary>
+		/// SQL Server (same as MSSQL).
+		/// </summary>
+        SQL_Server = MSSQL,
 	
 		/// <summary>
 		/// IBM DB2.

@@ -25,6 +25,14 @@ namespace BrataVio
         }
 
         /// <summary>
+        /// A manual connection described by one ManualConnectionInfo.
+        /// </summary>
+        public static N49Connection Create(N49ConnectionType type, ManualConnectionInfo info)
+        {
+            return Create(type, new object[] { info });
+        }
+
+        /// <summary>
         /// Returns null when Connect reports failure.
         /// </summary>
         public static N49Connection Create(N49ConnectionType type, object[] parameters)
@@ -53,6 +61,8 @@ namespace BrataVio
                     conInfo.Password = parameters[2].ToString();
                     break;
                 case N49ConnectionType.ManualConnection:
+                case N49ConnectionType.MSSQL:
+                case N49ConnectionType.ADODB:
                     conInfo = new NonAccpacConnectionInfo();
                     // Takes either a single ManualConnectionInfo or a positional array: [0]
                     // location, [1] server, [2] DatabaseType, [3] optional connect directory, [4]

@@ -33,6 +33,16 @@ namespace BrataVio
 		/// <summary>
 		/// Same as Pervasive ODBC Connection but does a double execution of the query to avoid bind paramater exceptions
 		/// </summary>
-        PervasiveOdbcConnection = 6
+        PervasiveOdbcConnection = 6,
+
+		/// <summary>
+		/// Manual connection to SQL Server, given as a ManualConnectionInfo.
+		/// </summary>
+        MSSQL = 7,
+
+		/// <summary>
+		/// Manual connection through ADO.NET, given as a ManualConnectionInfo.
+		/// </summary>
+        ADODB = 8
     };
 }

@@ -123,8 +123,8 @@ namespace OblaLor
             sesMgr.ProgramName = cROTO;
             sesMgr.ForceNewSignon = false;
 
-            AccpacCOMAPI.AccpacSession returnValue;
-            sesMgr.CreateSession(strIPAddr, out iSignOn, out returnValue);
+            AccpacCOMAPI.AccpacSession returnValue = null;
+            sesMgr.CreateSession(strIPAddr, ref iSignOn, ref returnValue);
 
             if (returnValue == null)
             {

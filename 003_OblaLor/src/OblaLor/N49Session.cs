@@ -627,7 +627,7 @@ namespace OblaLor
             AccpacDBLink oDbLink = Session.OpenDBLink(default(tagDBLinkTypeEnum), default(tagDBLinkFlagsEnum));
             // open the view
             AccpacView oView = null;
-            oDbLink.OpenView(cSYSTEMVIEW, ref oView);
+            oDbLink.OpenView(cSYSTEMVIEW, out oView);
 
             // Set browse filter
             oView.Browse(cSTR_ORGID + Session.CompanyID, true);
@@ -649,7 +649,7 @@ namespace OblaLor
             AccpacDBLink oDbLink = Session.OpenDBLink(default(tagDBLinkTypeEnum), default(tagDBLinkFlagsEnum));
             // open the view
             AccpacView oView = null;
-            oDbLink.OpenView(cSYSTEMVIEW, ref oView);
+            oDbLink.OpenView(cSYSTEMVIEW, out oView);
 
             // Set browse filter
             oView.Browse(cSTR_ORGID + Session.CompanyID, true);

@@ -177,9 +177,13 @@ namespace OblaLor.ErrorHandler
          AddError(new N49Error(strErrorTitle, strError));      
       }
       
-      public void AddError(String strError)
+      /// <summary>
+      /// Returns the text that was added.
+      /// </summary>
+      public string AddError(String strError)
       {
          AddError(strError, string.Empty);
+         return strError;
       }
 
       public void AddError(N49Error n49Error)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-using OblaLor.BrataVio;
+using BrataVio;
 
 namespace OblaLor.Tools
 {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using BrataVio.ConcreteConnections.AccpacConnections;
 using OblaLor;
 using OblaLor.ErrorHandler;
 using Xunit;
@@ -20,10 +19,8 @@ namespace Connect.Tests.OblaLor
             N49Session session = N49Session.CreateNewSession("", "66A", "XY", "XY0001", "ADMIN", "ADMIN", "SAMLTD", "Sample", true);
             Assert.True(session.Session.IsOpened);
             Assert.Equal("SAMLTD", session.CompanyID);
-
-            AccpacConnectionInfo info = new AccpacConnectionInfo(session.Session);
-            Assert.Equal("SAMLTD", info.Location);
-            Assert.Equal("localhost,14330", info.Server);
+            Assert.Equal("localhost,14330", session.GetServerName());
+            Assert.Equal("SAMSYS", session.GetSystemName());
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace Sage300Stub
         /// <summary>The folder of seed scripts, users.txt and views.txt shipped with the stand-in.</summary>
         public static string SeedFolder
         {
-            get { return Path.Combine(Path.GetDirectoryName(typeof(StubData).Assembly.Location), "Sage300Data"); }
+            get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(StubData).Assembly.CodeBase).LocalPath), "Sage300Data"); }
         }
 
         /// <summary>A file of the stand-in's own: taken from Folder when there is one there, else from SeedFolder.</summary>

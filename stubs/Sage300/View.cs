@@ -314,6 +314,7 @@ namespace Sage300Stub
         /// <summary>Reads the record whose key (of the current Order) has the values now in the key fields.</summary>
         public bool Read()
         {
+            TakeParentKey();
             int[] key = KeyFields(order);
             var cmd = Command("SELECT rowid FROM " + map.Table + " WHERE " + string.Join(" AND ", key.Select(i => Columns[i].Sql + " = @p" + i)));
             foreach (int i in key)

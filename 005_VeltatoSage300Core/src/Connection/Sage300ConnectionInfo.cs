@@ -209,7 +209,7 @@ namespace Veltato.Sage300.Core.Connection
                     // The segment before the location is taken as the DSN name; with fewer than
                     // two segments this throws and the catch below is used.
                     this.DSNName = strSplit[strSplit.Length - 2];
-                    Veltato.Sage300.Core.Connection.ODBC.ODBCDSN dsn = Veltato.Sage300.Core.Connection.ODBC.ODBCManager.GetSystemDSN(this.DSNName);
+                    ODBCMngr.ODBCDSN dsn = Veltato.Sage300.Core.Connection.ODBC.ODBCManager.GetSystemDSN(this.DSNName);
                     this.Server = dsn.GetDSNServerName();
 
                     // A DSN that names no server still gets a server, taken from the second

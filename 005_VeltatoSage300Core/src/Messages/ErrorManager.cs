@@ -34,13 +34,13 @@ namespace Veltato.Sage300.Core.Messages
             AccpacErrors errors = session.Errors;
             for (int i = 0; i < errors.Count; i++)
             {
-                string Description;
-                tagErrorPriority Priority;
-                string Source;
-                string Matter;
-                string HelpFile;
-                int HelpContext;
-                errors.Get(i, out Description, out Priority, out Source, out Matter, out HelpFile, out HelpContext);
+                string Description = null;
+                tagErrorPriority Priority = default(tagErrorPriority);
+                string Source = null;
+                string Matter = null;
+                string HelpFile = null;
+                int HelpContext = 0;
+                errors.Get(i, ref Description, ref Priority, ref Source, ref Matter, ref HelpFile, ref HelpContext);
 
                 N49Message.MessageType type;
                 switch (Priority)

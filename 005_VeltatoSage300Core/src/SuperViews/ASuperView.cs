@@ -1,5 +1,4 @@
 using AccpacCOMAPI;
-using E.Engine.Data;
 
 using System;
 using System.Collections.Generic;

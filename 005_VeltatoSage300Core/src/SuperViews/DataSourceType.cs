@@ -34,6 +34,13 @@ namespace Veltato.Sage300.Core.SuperViews
         AppliedReceipts     = 31,
 
         //Sage 300 Special
-        OptionalField       = 300
+        OptionalField       = 300,
+
+        //Serializer view types and other names of the data sources above
+        STANDARD            = Header,
+        BATCH               = Batch,
+        BIN                 = Detail,
+        OPTIONAL_FIELD      = OptionalField,
+        CreateOpenDocumentList = Detail4
     }
 }

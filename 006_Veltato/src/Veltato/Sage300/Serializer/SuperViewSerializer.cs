@@ -20,6 +20,10 @@ namespace Veltato.Sage300.Serializer
 
         public delegate void OnRecordCreatingHandler(object sender, OnRecordCreateEventArgs e);
 
+        public delegate void AfterInsertHandler(object sender, object keyValue);
+
+        public delegate void OnFetchingSubViewHandler(object sender, OnRecordCreateEventArgs e);
+
         public class OnDocumentCompleteArgs : EventArgs
         {
             private XmlNode eventNode;
@@ -68,6 +72,14 @@ namespace Veltato.Sage300.Serializer
         public event EventHandler OnLogChanged;
 
         private AccpacDBLink batchDbLink;
+
+        private ASuperView mView;
+
+        public SuperViewSerializer(ASuperView view)
+        {
+            mView = view;
+            _log = new XmlDocument();
+        }
 
         public XmlDocument Log
         {
@@ -488,6 +500,33 @@ namespace Veltato.Sage300.Serializer
             return false;
         }
 
+        /// <summary>
+        /// An existing record is inserted rather than updated when its node has the insert attribute.
+        /// </summary>
+        private bool IsSpecialCaseInsert(AccpacView dataSource, XmlNode nodeTarget)
+        {
+            return (nodeTarget.Attributes != null) && (nodeTarget.Attributes["insert"] != null);
+        }
+
+        /// <summary>
+        /// Serializes the child nodes of a view node: a child with element nodes is a view of its own,
+        /// any other child is a field of the data source.
+        /// </summary>
+        private void SerializeSubNodes(XmlNode nodeParent, AccpacView dataSource, ErrorManager mgr)
+        {
+            foreach (XmlNode node in nodeParent.ChildNodes.OfType<XmlElement>())
+            {
+                if (node.ChildNodes.OfType<XmlElement>().Any())
+                {
+                    ExplicitSerialize(node, mgr);
+                }
+                else
+                {
+                    SerializeSingleNode(dataSource, node, mgr);
+                }
+            }
+        }
+
         private bool RequiresTransaction(XmlNode nodeParent)
         {
             if (nodeParent.Attributes == null)
@@ -645,6 +684,36 @@ namespace Veltato.Sage300.Serializer
             // Overwrites the viewtype attribute on the current log node, so the last record
             // written decides its value.
             currentNode.Attributes.SetNamedItem(attr);
+        }
+
+        /// <summary>
+        /// Records the key fields of the data source's current record in the log
+        /// </summary>
+        /// <param name="dataSource"></param>
+        private void RecordKeys(AccpacView dataSource)
+        {
+            XmlElement record = this.Log.CreateElement(dataSource.ViewID);
+            for (int i = 0; i < dataSource.Fields.Count; i++)
+            {
+                AccpacViewField field = dataSource.Fields.get_FieldByIndex(i);
+                if (mView.TestFieldAttributes(dataSource, field.Name, tagFieldAttributeEnum.FLD_KEY))
+                {
+                    XmlElement key = this.Log.CreateElement(field.Name);
+                    key.InnerText = Convert.ToString(field.Value, CultureInfo.InvariantCulture);
+                    record.AppendChild(key);
+                }
+            }
+            AppendToLog(record);
+        }
+
+        private void SetFieldValue(AccpacView dataSource, string fieldName, object value)
+        {
+            dataSource.Fields.get_FieldByName(fieldName).Value = value;
+        }
+
+        private object GetFieldValue(AccpacView dataSource, string fieldName)
+        {
+            return dataSource.Fields.get_FieldByName(fieldName).Value;
         }
 
         /// <summary>
@@ -859,6 +928,75 @@ namespace Veltato.Sage300.Serializer
                     deserializedNode.AppendChild(DerserializeSingleNode(node, view, doc));
                 }
             }
+        }
+
+        /// <summary>
+        /// Deserializes a view node: each record of the view that the node's browse or keys attribute
+        /// selects (all of them without either) is added to the parent as an element named after the view.
+        /// </summary>
+        /// <param name="nodeSource">View node to deserialize</param>
+        /// <param name="deserializedParent">Node that receives the records</param>
+        /// <param name="doc">Result document</param>
+        private void DeserializeNode(XmlNode nodeSource, XmlNode deserializedParent, XmlDocument doc)
+        {
+            AccpacView dataSource = mView.GetDataSource(GetExplicitViewId(nodeSource));
+            if (nodeSource.ParentNode is XmlElement)
+            {
+                OnFetchingSubView?.Invoke(this, new OnRecordCreateEventArgs(dataSource, nodeSource));
+            }
+
+            string keys = string.Empty;
+            string browse = string.Empty;
+            int order = -1;
+            TryGetStringAttribute(nodeSource, "keys", ref keys);
+            TryGetStringAttribute(nodeSource, "browse", ref browse);
+            if (TryGetIntAttribute(nodeSource, "order", ref order))
+            {
+                dataSource.Order = order;
+            }
+
+            dataSource.Browse(GetBrowseString(nodeSource, keys, HttpUtility.HtmlDecode(browse)), true);
+            while (dataSource.Fetch())
+            {
+                XmlElement record = doc.CreateElement(nodeSource.Name);
+                deserializedParent.AppendChild(record);
+                DeserializeChildNodes(nodeSource, record, dataSource, doc);
+                if (OnAfterRead != null && !string.IsNullOrEmpty(this.KeyFieldName))
+                {
+                    OnAfterRead(this.mView, GetFieldValue(dataSource, this.KeyFieldName));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Makes an element named after the field node holding the field's value in the view's current record.
+        /// </summary>
+        private XmlNode DerserializeSingleNode(XmlNode node, AccpacView view, XmlDocument doc)
+        {
+            XmlElement element = doc.CreateElement(node.Name);
+            element.InnerText = Convert.ToString(GetFieldValue(view, node.Name), CultureInfo.InvariantCulture).TrimEnd(null);
+            return element;
+        }
+
+        /// <summary>
+        /// Deserializes an optional field view: each child node names an optional field, and gets the
+        /// VALUE of that optional field (empty when the record has none).
+        /// </summary>
+        private void DeserializeOptionalFieldNode(XmlNode node, XmlNode deserializedNode, XmlDocument doc)
+        {
+            AccpacView dataSource = mView.GetDataSource(GetExplicitViewId(node));
+            XmlElement optionalFields = doc.CreateElement(node.Name);
+            foreach (XmlNode field in node.ChildNodes.OfType<XmlElement>())
+            {
+                dataSource.Browse(string.Format("OPTFIELD = \"{0}\"", field.Name), true);
+                XmlElement value = doc.CreateElement(field.Name);
+                if (dataSource.Fetch())
+                {
+                    value.InnerText = Convert.ToString(GetFieldValue(dataSource, "VALUE"), CultureInfo.InvariantCulture).TrimEnd(null);
+                }
+                optionalFields.AppendChild(value);
+            }
+            deserializedNode.AppendChild(optionalFields);
         }
 
         private bool AddErrors(AccpacSession session, Exception ex, ErrorManager mgr)

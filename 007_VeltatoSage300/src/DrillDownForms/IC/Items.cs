@@ -20,7 +20,7 @@ namespace Veltato.Sage300.DrillDownForms.IC
         private System.ComponentModel.IContainer components = null;
         private AccpacOCXHost IC1110;
         #endregion
-        private AccpacDataSource itemsHeader;
+        private RaltazaDataSource itemsHeader;
 
         #region Form Constructors
         /// <summary>

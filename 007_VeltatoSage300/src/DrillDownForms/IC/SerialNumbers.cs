@@ -24,7 +24,7 @@ namespace Veltato.Sage300.DrillDownForms.IC
         private System.ComponentModel.IContainer components = null;
         private AccpacOCXHost IC1670;
         #endregion
-        private AccpacDataSource serialHeader;
+        private RaltazaDataSource serialHeader;
 
         #region Form Constructors
 
@@ -64,6 +64,28 @@ namespace Veltato.Sage300.DrillDownForms.IC
             if (!this.serialNo.Equals(string.Empty) && !this.itemNo.Equals(string.Empty))
             {
                 GoToSerial(this.serialNo, this.itemNo);
+            }
+        }
+
+        /// <summary>
+        /// Provided with a Serial Number and its Item Number, navigate to the related Serial Number inside Sage.
+        /// </summary>
+        /// <param name="serialNumber">Serial Number of focus</param>
+        /// <param name="itemNumber">Item Number the serial belongs to</param>
+        public void GoToSerial(string serialNumber, string itemNumber)
+        {
+            // The data source is assigned only once the screen has opened, so calls made before
+            // that do nothing.
+            if (this.serialHeader != null)
+            {
+                // The item comes first: a serial number is looked up within its item.
+                var txtItemNo = this.IC1670.UIAppControls("fecICXSERItemNo");
+                txtItemNo.Value = itemNumber;
+                txtItemNo.ValueWithoutSaveToField = itemNumber;
+
+                var txtSerialNo = this.IC1670.UIAppControls("fecICXSERSerialNo");
+                txtSerialNo.Value = serialNumber;
+                txtSerialNo.ValueWithoutSaveToField = serialNumber;
             }
         }
 

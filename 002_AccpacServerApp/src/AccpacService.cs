@@ -27,10 +27,8 @@ namespace AccpacServerApp
             ServiceName = SERVICENAME;
             System.IO.Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory); //must set this here for PSOD 
 
-            // Remove throws ArgumentOutOfRangeException when OptionsLocation lacks
-            // "\PortalSetup.xml", since IndexOf returns -1; the result is the folder holding the
-            // options file.
-            String file = WebConnectSettings.OptionsLocation.Remove(WebConnectSettings.OptionsLocation.IndexOf("\\PortalSetup.xml"));
+            // The folder holding the options file.
+            String file = Path.GetDirectoryName(WebConnectSettings.OptionsLocation);
             ErrorManager errMan = new ErrorManager();
 
             //register hooks
@@ -46,9 +44,8 @@ namespace AccpacServerApp
         {
             try
             {
-                // Any exception here, including a missing "\PortalSetup.xml" in OptionsLocation,
-                // ends the process silently through the empty catch below.
-                String file = WebConnectSettings.OptionsLocation.Remove(WebConnectSettings.OptionsLocation.IndexOf("\\PortalSetup.xml"));
+                // Any exception here ends the process silently through the empty catch below.
+                String file = Path.GetDirectoryName(WebConnectSettings.OptionsLocation);
                 ErrorManager errMan = new ErrorManager();
                 AccpacService service = new AccpacService();
 
@@ -74,7 +71,7 @@ namespace AccpacServerApp
         {
             try
             {
-                String file = WebConnectSettings.OptionsLocation.Remove(WebConnectSettings.OptionsLocation.IndexOf("\\PortalSetup.xml"));
+                String file = Path.GetDirectoryName(WebConnectSettings.OptionsLocation);
                 ErrorManager errMan = new ErrorManager();
 
                 manager = new ServerManager();
@@ -110,7 +107,7 @@ namespace AccpacServerApp
         void manager_OnMessage(object sender, OnMessageEventArgs e)
         {
             // The log folder sits beside the options file, under "logs".
-            String file = WebConnectSettings.OptionsLocation.Remove(WebConnectSettings.OptionsLocation.IndexOf("\\PortalSetup.xml"));
+            String file = Path.GetDirectoryName(WebConnectSettings.OptionsLocation);
             if (WebConnectSettings.IsLogging())
             {
                 ErrorManager errMan = new ErrorManager();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using LorraTo.Bridges;
 using LorraTo.Security;
-using LorraTo.StaticUtitlities;
 using LorraTo.Settings;
 
 namespace LorraTo

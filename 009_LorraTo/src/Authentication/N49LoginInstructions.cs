@@ -1,4 +1,3 @@
-using Veltato.Sage300.Core.Database;
 
 namespace LorraTo.Authentication
 {

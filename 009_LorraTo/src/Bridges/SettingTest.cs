@@ -1,5 +1,6 @@
 using LorraTo.Helpers;
 using LorraTo.Settings;
+using LorraTo.Settings.MSSQL;
 using System.Text;
 using System.Xml;
 

@@ -14,7 +14,7 @@ namespace LorraTo.Settings
 		/// Resolved once from the application base directory, so every static reader and writer
 		/// below shares this one file unless the field is reassigned.
 		/// </summary>
-		public static string OptionsLocation = AppDomain.CurrentDomain.BaseDirectory + "PortalSetup.xml";
+		public static string OptionsLocation = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PortalSetup.xml");
 
 		internal const string SourceNode = "SOURCE";
 		internal const string RootNode = "ROOT";

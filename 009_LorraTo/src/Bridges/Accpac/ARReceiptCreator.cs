@@ -15,6 +15,7 @@ using System.Text;
 using System.Xml;
 using LorraTo.Bridges.Accpac.ReceiptCreator;
 using LorraTo.Security;
+using Encryptor = LorraTo.Security.Encryptor;
 using LorraTo.Settings;
 
 namespace LorraTo.Bridges.Accpac

@@ -6,7 +6,6 @@ using LorraTo.Settings;
 using LorraTo.Settings.Accpac;
 using System.Xml;
 using LorraTo.Security;
-using LorraTo.Processor;
 
 namespace LorraTo.Bridges.Accpac
 {

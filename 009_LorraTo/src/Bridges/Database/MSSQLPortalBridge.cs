@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml;
-using LorraTo.Logging;
 
 namespace LorraTo.Bridges.Database
 {

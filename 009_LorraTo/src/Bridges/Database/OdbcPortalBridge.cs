@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Odbc;
 using System.Text;
 using System.Xml;
-using LorraTo.Logging;
 using LorraTo.Settings;
 using LorraTo.Settings.ODBC;
 

@@ -7,6 +7,7 @@ using System.Text;
 using System.Xml;
 using LorraTo.Input;
 using LorraTo.Security;
+using Encryptor = LorraTo.Security.Encryptor;
 using LorraTo.Settings;
 using LorraTo.Settings.ODBC;
 

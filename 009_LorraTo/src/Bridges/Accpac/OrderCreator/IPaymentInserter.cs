@@ -1,5 +1,4 @@
 using System.Xml;
-using LorraTo.Data;
 using LorraTo.Settings.Accpac;
 
 namespace LorraTo.Bridges.Accpac.OrderCreator

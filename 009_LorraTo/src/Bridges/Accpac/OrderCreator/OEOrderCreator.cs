@@ -7,7 +7,6 @@ using Veltato.Sage300.Core;
 using Veltato.Sage300.Core.Messages;
 using Veltato.Sage300.Serializer;
 using LorraTo.Bridges.Accpac;
-using LorraTo.PaymentProcessor;
 using LorraTo.Settings.Accpac;
 
 namespace LorraTo.Bridges.Accpac.OrderCreator
@@ -28,6 +27,11 @@ namespace LorraTo.Bridges.Accpac.OrderCreator
         /// <param name="input"></param>
         public OEOrderCreator(LorraTo.Settings.WebConnectSettings opts, AltezoInput input) : base(opts, input)
         {
+        }
+
+        public override XmlDocument GetOutput()
+        {
+            throw new NotImplementedException("OEOrderCreator.GetOutput is not written yet.");
         }
 
         /// <summary>

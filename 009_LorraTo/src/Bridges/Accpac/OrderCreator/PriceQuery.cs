@@ -14,5 +14,10 @@ namespace LorraTo.Bridges.Accpac.OrderCreator
         /// <param name="input"></param>
         public PriceQuery(WebConnectSettings opts, AltezoInput input) : base(opts, input)
         { }
+
+        public override System.Xml.XmlDocument GetOutput()
+        {
+            throw new System.NotImplementedException("PriceQuery.GetOutput is not written yet.");
+        }
     }
 }

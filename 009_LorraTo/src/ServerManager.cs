@@ -135,7 +135,7 @@ namespace LorraTo
         private void DeleteLogs()
         {
             int daysToKeepLog = WebConnectSettings.GetDaysToKeepLog();
-            string logPath = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "logs");
+            string logPath = Path.Combine(Path.GetDirectoryName(WebConnectSettings.OptionsLocation), "logs");
             string[] files = Directory.GetFiles(logPath);
             foreach (string file in files)
             {
@@ -465,7 +465,7 @@ namespace LorraTo
 
                         AltezoInput winput = InputFactory.GetInput(input);
                         XmlDocument doc = winput.GetDocument();
-                        XmlNode pass = doc.SelectSingleNode("//Login/Password");
+                        XmlNode pass = doc.SelectSingleNode("//LOGIN/PASSWORD");
                         if (pass != null)
                         {
                             pass.InnerText = "*****";
@@ -601,6 +601,7 @@ namespace LorraTo
                     pm.OnSignOffSuccessful += portalManager_restart_OnSignOffSuccessful;
                     pm.OnSignOffFail += portalManager_restart_OnSignOffFail;
                     pm.OnSignOffTimeout += portalManager_restart_OnSignOffTimeout;
+                    pm.SignOutAsync();
                 }
                 catch (Exception ex)
                 {

@@ -70,6 +70,16 @@ namespace LorraTo
                 enumerator.Reset();
                 while (enumerator.MoveNext())
                 {
+                    if (((WebConnectSettings)enumerator.Value).SettingsType == WebConnectSettingsType.Accpac)
+                    {
+                        this.totalCount++;
+                    }
+                }
+                CheckIfComplete();
+
+                enumerator.Reset();
+                while (enumerator.MoveNext())
+                {
                     settings = (WebConnectSettings)enumerator.Value;
 
                     if (settings.SettingsType == WebConnectSettingsType.Accpac)
@@ -92,16 +102,19 @@ namespace LorraTo
         private void portalManager_OnSignOffFail(object sender, PortalManagerFailEventHandler e)
         {
             this.failCount++;
+            CheckIfComplete();
         }
 
         private void portalManager_OnSignOffTimeout(object sender, PortalManagerEventHandler e)
         {
             this.timeoutCount++;
+            CheckIfComplete();
         }
 
         private void portalManager_OnSignOffSuccessful(object sender, PortalManagerEventHandler e)
         {
             this.successCount++;
+            CheckIfComplete();
         }
 
         /// <summary>

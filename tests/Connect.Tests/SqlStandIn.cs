@@ -18,7 +18,11 @@ namespace Connect.Tests
             Environment.SetEnvironmentVariable("ODBCSYSINI", Path.Combine(folder, "odbc"));
             Environment.SetEnvironmentVariable("ODBCINI", Path.Combine(folder, "odbc", "odbc.ini"));
             MethodInfo main = Assembly.LoadFrom(Path.Combine(folder, "SqlServer.Stub.exe")).EntryPoint;
-            new Thread(() => main.Invoke(null, new object[] { new[] { "14330" } })) { IsBackground = true }.Start();
+            new Thread(() =>
+            {
+                try { main.Invoke(null, new object[] { new[] { "14330" } }); }
+                catch (TargetInvocationException) { } // the port is taken: another stand-in answers there
+            }) { IsBackground = true }.Start();
             for (int i = 0; ; i++)
             {
                 try

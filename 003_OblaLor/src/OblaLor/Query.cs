@@ -46,6 +46,7 @@ namespace OblaLor
         }
 
         public Query(bool bAccpacQuery)
+            : this()
         {
             m_bAccpacQuery = bAccpacQuery;
         }

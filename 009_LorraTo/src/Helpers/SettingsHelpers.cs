@@ -24,7 +24,7 @@ namespace LorraTo.Helpers
 
             try
             {
-                return Veltato.Sage300.Core.Encryptor.Decrypt(encryptedValue);
+                return LorraTo.Security.Encryptor.Decrypt(encryptedValue);
             }
             catch
             {
@@ -44,10 +44,10 @@ namespace LorraTo.Helpers
 
             try
             {
-                string databaseName = GetValue(dbSettings.DatabaseName);
-                string serverName = GetValue(dbSettings.ServerName);
-                string userName = GetValue(dbSettings.DatabaseUsername);
-                string password = GetValue(dbSettings.DatabasePassword);
+                string databaseName = dbSettings.DatabaseName;
+                string serverName = dbSettings.ServerName;
+                string userName = dbSettings.DatabaseUsername;
+                string password = dbSettings.DatabasePassword;
 
                 System.Data.SqlClient.SqlConnection con = new System.Data.SqlClient.SqlConnection($"Server={serverName};Database={databaseName};User Id={userName};Password={password}");
                 using (con)

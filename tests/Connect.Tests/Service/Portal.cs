@@ -26,6 +26,7 @@ namespace Connect.Tests.Service
             Environment.SetEnvironmentVariable("SAGE300_STUB_DATA", Path.Combine(Folder, "data"));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PortalSetup.xml"), Path.Combine(Folder, "PortalSetup.xml"));
             WebConnectSettings.OptionsLocation = Path.Combine(Folder, "PortalSetup.xml");
+            System.Data.SqlClient.SqlConnection.ClearAllPools(); // a pooled connection would still be on the last test's data folder
         }
 
         /// <summary>The named source of the settings file, started as ServerManager.Start starts it.</summary>

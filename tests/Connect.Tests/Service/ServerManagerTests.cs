@@ -34,6 +34,7 @@ namespace Connect.Tests.Service
             free.Start();
             port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
+            SqlStandIn.Start();
             manager.OnError += (s, e) => { };
             manager.Start(port);
         }

@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using OblaLor.Tools;
 using LorraTo.Input;
+using Encryptor = LorraTo.Security.Encryptor;
 using LorraTo.Settings;
 using LorraTo.Settings.ODBC;
 
@@ -51,7 +52,7 @@ namespace LorraTo.Bridges.Database
 
             foreach (InsertableView insertable in Settings.InsertableViews)
             {
-                allowedViews.Add(insertable.ViewID.ToUpper());
+                allowedViews.Add(Encryptor.Decrypt(insertable.ViewID).ToUpper());
             }
 
             if (!allowedViews.Contains(Input.View.ToUpper()))

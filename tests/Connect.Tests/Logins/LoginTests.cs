@@ -1,0 +1,177 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Xml;
+using Connect.Tests.Service;
+using LorraTo;
+using LorraTo.Authentication;
+using LorraTo.Security;
+using LorraTo.Settings;
+using Xunit;
+
+namespace Connect.Tests.Logins
+{
+    /// <summary>
+    /// Portal logins (TYPE 200-203) kept in the company database on the SQL Server stand-in, and the login gate that
+    /// ConnectionWorker puts before other requests.
+    /// </summary>
+    public class LoginTests : IDisposable
+    {
+        readonly Portal portal = new Portal();
+
+        public LoginTests()
+        {
+            SqlStandIn.Start();
+            System.Data.SqlClient.SqlConnection.ClearAllPools(); // a pooled connection still holds the last test's database file
+        }
+
+        public void Dispose()
+        {
+            portal.Dispose();
+        }
+
+        static string Request(string source, int type, string login)
+        {
+            return $"<XML><SOURCE>{source}</SOURCE><INPUTTYPE>1</INPUTTYPE><TYPE>{type}</TYPE><LOGIN>{login}</LOGIN></XML>";
+        }
+
+        /// <summary>Answers a login request (the first makes the tables), then imports jane / secret as the users form does.</summary>
+        string AddJane(string source)
+        {
+            Assert.Equal("Failed", Login(source, "jane", "secret"));
+            new N49Login(portal.Source(source).DatabaseSettings).Import(new[] { new N49Login { Logins = new[] { "jane", "", "", "" }, Password = "secret", Email = "jane@smith.example" } });
+            return Login(source, "jane", "secret");
+        }
+
+        string Login(string source, string login1, string password)
+        {
+            return portal.Run(source, Request(source, 200, $"<LOGIN1>{login1}</LOGIN1><PASSWORD>{password}</PASSWORD>")).SelectSingleNode("XML/LOGIN").InnerText;
+        }
+
+        string Token(string source, string email)
+        {
+            return portal.Run(source, Request(source, 202, $"<LOGIN1>jane</LOGIN1><EMAIL>{email}</EMAIL>")).SelectSingleNode("XML/LOGIN").InnerText;
+        }
+
+        [Theory]
+        [InlineData("MSSQL")]
+        [InlineData("Accpac")]
+        public void LoginAnswersTheUsersId(string source)
+        {
+            Assert.Equal("1", AddJane(source));
+        }
+
+        [Theory]
+        [InlineData("MSSQL")]
+        [InlineData("Accpac")]
+        public void LoginThroughAnInstructionCopiesTheUser(string source)
+        {
+            AddJane(source);
+            new N49Login(portal.Source(source).DatabaseSettings).SaveN49LoginInstructions(new N49LoginInstruction { Type = "Customer", TableName = "ARCUS", Login1ColumnName = "IDCUST", EmailColumnName = "EMAIL", DefaultPasswordColumnName = "PHONE" });
+
+            XmlNode answer = portal.Run(source, Request(source, 200, "<LOGIN1>C1002</LOGIN1><PASSWORD>555-0102</PASSWORD>")).SelectSingleNode("XML/LOGIN");
+
+            Assert.Equal("2", answer["ID"].InnerText);
+            Assert.NotNull(answer["NEW"]);
+            Assert.Equal("2", Login(source, "C1002", "555-0102"));
+        }
+
+        [Theory]
+        [InlineData("MSSQL")]
+        [InlineData("Accpac")]
+        public void ChangePasswordLogsInWithTheNewOne(string source)
+        {
+            AddJane(source);
+
+            XmlDocument answer = portal.Run(source, Request(source, 201, "<LOGIN1>jane</LOGIN1><OLDPASSWORD>secret</OLDPASSWORD><NEWPASSWORD>better</NEWPASSWORD>"));
+
+            Assert.Equal("1", answer.SelectSingleNode("XML/LOGIN/ID").InnerText);
+            Assert.Equal("1", Login(source, "jane", "better"));
+            Assert.Equal("Failed", Login(source, "jane", "secret"));
+        }
+
+        [Theory]
+        [InlineData("MSSQL")]
+        [InlineData("Accpac")]
+        public void ResetSetsThePasswordOfTheRequestedToken(string source)
+        {
+            AddJane(source);
+            string token = Token(source, "jane@smith.example");
+
+            XmlDocument answer = portal.Run(source, Request(source, 203, $"<TOKEN>{token}</TOKEN><PASSWORD>fresh</PASSWORD>"));
+
+            Assert.Equal("1", answer.SelectSingleNode("XML/LOGIN/ID").InnerText);
+            Assert.Equal("1", Login(source, "jane", "fresh"));
+        }
+
+        [Theory]
+        [InlineData("MSSQL")]
+        [InlineData("Accpac")]
+        public void WrongPasswordOldPasswordEmailOrTokenIsRefused(string source)
+        {
+            AddJane(source);
+
+            Assert.Equal("Failed", Login(source, "jane", "wrong"));
+            Assert.Equal("Failed", portal.Run(source, Request(source, 201, "<LOGIN1>jane</LOGIN1><OLDPASSWORD>wrong</OLDPASSWORD><NEWPASSWORD>better</NEWPASSWORD>")).SelectSingleNode("XML/LOGIN").InnerText);
+            Assert.Equal("Failed", Token(source, "other@smith.example"));
+            Assert.Equal("Failed", portal.Run(source, Request(source, 203, "<TOKEN>not-a-token</TOKEN><PASSWORD>fresh</PASSWORD>")).SelectSingleNode("XML/LOGIN").InnerText);
+            Assert.Equal("1", Login(source, "jane", "secret"));
+        }
+
+        [Fact]
+        public void GateRefusesAWrongLoginDoesNoWorkAndTheLogMasksThePassword()
+        {
+            AddJane("MSSQL");
+            string update = "<XML><SOURCE>MSSQL</SOURCE><INPUTTYPE>1</INPUTTYPE><TYPE>1</TYPE><VIEW>ARCUS</VIEW><LIST><FIELD><NAME>CUSTNAME</NAME><VALUE>'Gated'</VALUE></FIELD></LIST>"
+                + "<PARAM>IDCUST = 'C1003'</PARAM><LOGIN><LOGIN1>jane</LOGIN1><PASSWORD>{0}</PASSWORD></LOGIN></XML>";
+            string query = "<XML><SOURCE>MSSQL</SOURCE><INPUTTYPE>0</INPUTTYPE><TYPE>1</TYPE><VIEW>ARCUS</VIEW><LIST><FIELD><NAME>CUSTNAME</NAME></FIELD></LIST><PARAM>IDCUST = 'C1003'</PARAM><KEY>IDCUST</KEY><PAGE>1,1</PAGE></XML>";
+            var log = new StringBuilder();
+            var manager = new ServerManager();
+            manager.OnMessage += (s, e) => { lock (log) log.AppendLine(e.Message); };
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            manager.Start(port);
+            try
+            {
+                Assert.Equal("<XML><LOGIN>Failed</LOGIN></XML>", Send(port, string.Format(update, "wrong")).DocumentElement.OuterXml);
+                Assert.Equal("Lakeside Wholesale", portal.Run("MSSQL", query).SelectSingleNode("//CUSTNAME").InnerText);
+                Send(port, string.Format(update, "secret"));
+                Assert.Equal("Gated", portal.Run("MSSQL", query).SelectSingleNode("//CUSTNAME").InnerText);
+            }
+            finally
+            {
+                manager.Stop();
+            }
+            Assert.Contains("<PASSWORD>*****</PASSWORD>", log.ToString());
+            Assert.DoesNotContain("secret", log.ToString());
+        }
+
+        /// <summary>The answer of the service to a client that sends the 8-digit length and the encrypted body, read to the end.</summary>
+        static XmlDocument Send(int port, string xml)
+        {
+            byte[] body = WebEncryptor.EncryptFromString(xml, WebConnectSettings.GetRealKey());
+            var client = new TcpClient { ReceiveTimeout = 30000 };
+            for (int i = 0; !client.Connected; i++)
+            {
+                try { client.Connect("127.0.0.1", port); }
+                catch (SocketException) when (i < 50) { Thread.Sleep(100); }
+            }
+            using (client)
+            {
+                var stream = client.GetStream();
+                stream.Write(Encoding.ASCII.GetBytes(body.Length.ToString("00000000")), 0, 8);
+                stream.Write(body, 0, body.Length);
+                var answer = new MemoryStream();
+                stream.CopyTo(answer);
+                var doc = new XmlDocument();
+                doc.LoadXml(WebEncryptor.DecryptToString(answer.ToArray(), WebConnectSettings.GetRealKey()));
+                return doc;
+            }
+        }
+    }
+}

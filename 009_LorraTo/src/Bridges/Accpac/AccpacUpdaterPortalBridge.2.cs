@@ -7,7 +7,7 @@ namespace LorraTo.Bridges.Accpac
     {
         private void UpdateViewField(AccpacView view, string field, string value)
         {
-            throw new NotImplementedException("AccpacUpdaterPortalBridge.UpdateViewField is not written yet.");
+            ((IAccpacViewField)view.Fields.get_FieldByName(field.Trim())).Value = value;
         }
     }
 }

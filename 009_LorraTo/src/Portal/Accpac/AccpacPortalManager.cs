@@ -210,8 +210,8 @@ namespace LorraTo.Portal.Accpac
             timeOutTimer = new System.Timers.Timer(TIMEOUT);
             timeOutTimer.Elapsed += timerElapsedEvent;
             workerThread = new Thread(new ThreadStart(task.DoWork));
-            workerThread.Start();
             timeOutTimer.Start();
+            workerThread.Start();
         }
 
         public static Exception HandleError(Exception ex, AccpacSession session)

@@ -301,7 +301,7 @@ namespace Sage300Stub
         public bool GoBottom()
         {
             Query();
-            position = rows.Count - 2;
+            position = Math.Max(rows.Count - 2, -1);
             return Fetch();
         }
 

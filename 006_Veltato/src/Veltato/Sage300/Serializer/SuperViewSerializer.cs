@@ -1144,11 +1144,8 @@ namespace Veltato.Sage300.Serializer
                 string[] keyFields = keys.Split(' ');
                 foreach (string sKey in keyFields)
                 {
-                    if (!String.IsNullOrWhiteSpace(browse))
+                    if (!String.IsNullOrWhiteSpace(result))
                     {
-                        // The separator depends on the browse argument and not on the position, so
-                        // with browse set the result starts with " and ", and without it the keys
-                        // are joined with nothing between them.
                         result += " and ";
                     }
                     XmlNode key = node.SelectSingleNode(sKey);

@@ -7,6 +7,7 @@ using Veltato.Sage300.Core;
 using Veltato.Sage300.Core.Messages;
 using Veltato.Sage300.Serializer;
 using LorraTo.Bridges.Accpac;
+using LorraTo.Helpers;
 using LorraTo.Settings.Accpac;
 
 namespace LorraTo.Bridges.Accpac.OrderCreator
@@ -17,6 +18,9 @@ namespace LorraTo.Bridges.Accpac.OrderCreator
     internal class OEOrderCreator : AccpacViewBridge
     {
         protected const string ParameterKey = "REQUEST";
+        private const string OrderTransform = "OEOrder";
+        private const string WebOrder = "Web Order";
+        private const string CalculateTaxCommand = "1";
 
         private Veltato.Sage300.Core.SuperViews.ConcreteSuperView customersSuperView;
 
@@ -31,7 +35,77 @@ namespace LorraTo.Bridges.Accpac.OrderCreator
 
         public override XmlDocument GetOutput()
         {
-            throw new NotImplementedException("OEOrderCreator.GetOutput is not written yet.");
+            if (Input.Parameters.ContainsKey(ParameterKey) == false)
+            {
+                throw new Exception("REQUEST not present in Xml.");
+            }
+            XmlDocument orderXml = TransformHelpers.TransformXml(Input.Parameters[ParameterKey], OrderTransform);
+            AddDetailComments(orderXml);
+            XmlNode nodeHeader = orderXml.DocumentElement;
+
+            // The order's customer must exist
+            customersSuperView = GetSuperview("AR0024");
+            AccpacView customers = customersSuperView.GetDataSource("AR0024");
+            string customer = nodeHeader.SelectSingleNode("CUSTOMER") == null ? string.Empty : nodeHeader.SelectSingleNode("CUSTOMER").InnerText;
+            customers.Fields.get_FieldByName("IDCUST").Value = customer;
+            if (!customers.Read())
+            {
+                throw new Exception(string.Format("Customer {0} does not exist.", customer));
+            }
+
+            // Apply the order settings of the connection
+            ErrorManager errorManager = new ErrorManager();
+            SetField(nodeHeader, "ORDSOURCE", AccpacOptions.OrderSource.ToString());
+            if (AccpacOptions.OrderOnHold) SetField(nodeHeader, "ONHOLD", "1");
+            if (AccpacOptions.InsertWebOrderDesc) SetField(nodeHeader, "DESCR", WebOrder);
+            if (AccpacOptions.InsertWebOrderRef) SetField(nodeHeader, "REFERENCE", WebOrder);
+            if (!AccpacOptions.OverwriteLineItemDesc)
+            {
+                foreach (XmlNode description in nodeHeader.SelectNodes("OE0500/DESCR")) description.ParentNode.RemoveChild(description);
+            }
+            if (!AccpacOptions.InsertZeroValueMiscCharges)
+            {
+                foreach (XmlNode charge in nodeHeader.SelectNodes("OE0500[normalize-space(MISCCHARGE) != '' and not(EXTPRICE != 0)]")) nodeHeader.RemoveChild(charge);
+            }
+            if (AccpacOptions.PaymentsEnabled)
+            {
+                IPaymentInserter paymentInserter = new CardPaymentInserter();
+                if (!paymentInserter.InsertOrderAuthorization(nodeHeader, AccpacOptions))
+                {
+                    errorManager.AddMessage(string.Format("{0}: no payment authorization was added to the order.", paymentInserter.Name));
+                }
+            }
+            // Taxes are calculated once the lines are in
+            if (AccpacOptions.CalculateTax)
+            {
+                XmlElement calculateTax = orderXml.CreateElement("PROCESSCMD");
+                calculateTax.SetAttribute("process", "1");
+                calculateTax.InnerText = CalculateTaxCommand;
+                nodeHeader.AppendChild(calculateTax);
+            }
+
+            // The order goes in through the order super view
+            SuperViewSerializer serializer = new SuperViewSerializer(new Veltato.Sage300.Core.SuperViews.ConcreteSuperView(AccpacOptions.Session, nodeHeader.Name, DBLink));
+            serializer.Serialize(nodeHeader, errorManager);
+
+            // An order that was not written has no number
+            string orderNumber = string.Empty, invoiceNumber = string.Empty;
+            if (errorManager.Messages.Any(m => m.Type == N49Message.MessageType.Error) == false)
+            {
+                AccpacView header = serializer.SuperView.GetDataSource(nodeHeader.Name);
+                orderNumber = header.Fields.get_FieldByName("ORDERNO").Value as string;
+                invoiceNumber = header.Fields.get_FieldByName("INVNUMBER").Value as string;
+            }
+            return GetResponse(errorManager, orderNumber, invoiceNumber);
+        }
+
+        /// <summary>
+        /// Sets a field of the header node, adding the node when the request has none
+        /// </summary>
+        private void SetField(XmlNode nodeHeader, string name, string value)
+        {
+            XmlNode field = nodeHeader.SelectSingleNode(name) ?? nodeHeader.AppendChild(nodeHeader.OwnerDocument.CreateElement(name));
+            field.InnerText = value;
         }
 
         /// <summary>
@@ -141,7 +215,7 @@ namespace LorraTo.Bridges.Accpac.OrderCreator
                         wordBreak = i + 1;
                     // else break at the last word break
 
-                    Lines.Insert(0, Comment.Substring(lineStart, wordBreak - lineStart));
+                    Lines.Add(Comment.Substring(lineStart, wordBreak - lineStart));
                     // After a word break the next line starts mid-line, so the 79 count restarts
                     // from the text left over.
                     lineStart = wordBreak;

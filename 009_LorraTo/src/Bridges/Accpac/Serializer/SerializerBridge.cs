@@ -85,9 +85,7 @@ namespace LorraTo.Bridges.Accpac.Serializer
                     // pull value from view
                     //get string
                     XmlElement resultNode = doc.CreateElement(key);
-                    // The "as string" cast yields null for a field whose value is not a string, so
-                    // such a key comes back as an empty element.
-                    resultNode.InnerText = view.Fields.get_FieldByName(key).Value as string;
+                    resultNode.InnerText = Convert.ToString(view.Fields.get_FieldByName(key).Value, System.Globalization.CultureInfo.InvariantCulture);
                     resultsNode.AppendChild(resultNode);
                 }
             }

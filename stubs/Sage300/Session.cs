@@ -148,7 +148,9 @@ namespace AccpacFinder
                 view.Browse(filter, true);
                 if (!view.Fetch())
                     return false;
-                ReturnFieldValues = (ReturnFieldIDs ?? new int[0]).Select(id => view.Fields.get_FieldByIndex(id - 1).Value).ToArray();
+                object[] values = (ReturnFieldIDs ?? new int[0]).Select(id => view.Fields.get_FieldByIndex(id - 1).Value).ToArray();
+                // One return field gives its value itself, several give them as an array.
+                ReturnFieldValues = values.Length == 1 ? values[0] : values;
                 return true;
             }
             finally

@@ -7,6 +7,10 @@ namespace Veltato.Sage300.DataGridViews
     /// </summary>
     public class Sage300DataGridView : DataGridView
     {
+        public Sage300DataGridView()
+        {
+            InitializeComponent();
+        }
 
         /// <summary>
         /// Name of the column that must hold a non-empty string before Insert adds a row; when

@@ -174,7 +174,7 @@ namespace Veltato.Sage300.DataGrid.Orders.Details
         /// <summary>
         /// Returns the left joins that feed the columns from AddQueryFields. Every join is a left
         /// join, so an order line with no match still shows, with nulls in those columns. Some
-        /// joins refer to aliases made by others (OEORDH, OEORDDB, OEORDDD), so those must come
+        /// joins refer to aliases made by others (OEORDDB, OEORDDD), so those must come
         /// earlier in the final statement.
         /// </summary>
         protected override string AddJoinStatement(List<AccpacDataGridField> fields, AccpacDataGridField.FieldSource source)
@@ -212,13 +212,13 @@ namespace Veltato.Sage300.DataGrid.Orders.Details
                     break;
                 case AccpacDataGridField.FieldSource.DetailsItemOptionalFields:
                     var itemOptfieldCount = 1;
+                    // Optional fields and locations are keyed by the unformatted ITEMNO, so a
+                    // small ICITEM lookup turns the line's formatted item into ITEMNO first.
+                    sb.Append(" left join (select ITEMNO, FMTITEMNO from ICITEM) as ICITEMOPT on ICITEMOPT.FMTITEMNO=OEORDD.ITEM");
                     foreach (var field in fields)
                     {
                         var encodedFileName = itemOptionalFieldTable + itemOptfieldCount;
 
-                        // Optional fields and locations are keyed by the unformatted ITEMNO, so a
-                        // small ICITEM lookup turns the line's formatted item into ITEMNO first.
-                        sb.Append(" left join (select ITEMNO, FMTITEMNO from ICITEM) as ICITEMOPT on ICITEMOPT.FMTITEMNO=OEORDD.ITEM");
                         // Each optional field gets its own filtered join, so one item gives one
                         // row per field, not one row per value.
                         sb.Append(" left join (SELECT ITEMNO, VALUE FROM ICITEMO where ICITEMO.OPTFIELD='");
@@ -274,7 +274,7 @@ namespace Veltato.Sage300.DataGrid.Orders.Details
                             sb.Append(fieldName);
                         }
                     }
-                    // The alias OEORDH is the one the customer join below refers to.
+                    // The alias OEORDH is the prefix AddQueryFields gives these columns.
                     sb.Append(" from OEORDH) as OEORDH on OEORDH.ORDUNIQ=OEORDD.ORDUNIQ ");
                     break;
                 case AccpacDataGridField.FieldSource.DetailsCustomer:
@@ -299,9 +299,8 @@ namespace Veltato.Sage300.DataGrid.Orders.Details
                             sb.Append(fieldName);
                         }
                     }
-                    // Joins through OEORDH.CUSTOMER, so this works only if the DetailsHeader join
-                    // comes earlier in the statement.
-                    sb.Append(" from ARCUS) as ARCUS on OEORDH.CUSTOMER=ARCUS.IDCUST ");
+                    // The line's customer is the CUSTOMER of its order header.
+                    sb.Append(" from ARCUS) as ARCUS on ARCUS.IDCUST=(select CUSTOMER from OEORDH where OEORDH.ORDUNIQ=OEORDD.ORDUNIQ) ");
                     break;
                 case AccpacDataGridField.FieldSource.DetailsBOM:
                     // BOM detail rows belong to an order line, so they match on both ORDUNIQ and
@@ -477,7 +476,7 @@ namespace Veltato.Sage300.DataGrid.Orders.Details
                     break;
                 case AccpacDataGridField.FieldSource.LocationDetails:
                     // Location details are for the line item at the line's own location.
-                    sb.Append(" left join (select ITEMNO, FMTITEMNO from ICITEM) as ICITEM on ICITEM.FMTITEMNO=OEORDD.ITEM");
+                    sb.Append(" left join (select ITEMNO, FMTITEMNO from ICITEM) as ICITEMLOC on ICITEMLOC.FMTITEMNO=OEORDD.ITEM");
                     sb.Append(" ");
                     sb.Append(" left join (select ITEMNO, LOCATION ");
                     foreach (var field in fields)
@@ -485,7 +484,7 @@ namespace Veltato.Sage300.DataGrid.Orders.Details
                         sb.Append(",");
                         sb.Append(field.FieldName);
                     }
-                    sb.Append(" from ICILOC) as ICILOC on ICILOC.ITEMNO=ICITEM.ITEMNO and ICILOC.LOCATION=OEORDD.LOCATION ");
+                    sb.Append(" from ICILOC) as ICILOC on ICILOC.ITEMNO=ICITEMLOC.ITEMNO and ICILOC.LOCATION=OEORDD.LOCATION ");
                     break;
             }
 

@@ -222,6 +222,10 @@ namespace SqlServerStub
         /// <summary>One statement rewritten for SQLite.</summary>
         public static string Rewrite(List<Tok> src, string database)
         {
+            // ALTER TABLE t ADD CONSTRAINT c PRIMARY KEY (a, b): SQLite adds no constraint to a table; a unique index keeps the key.
+            var alter = src.Where(x => x.Kind != K.Ws).ToList();
+            if (alter.Count > 8 && alter[0].Is("ALTER") && alter[3].Is("ADD") && alter[4].Is("CONSTRAINT") && alter[6].Is("PRIMARY") && alter[7].Is("KEY"))
+                return "CREATE UNIQUE INDEX " + alter[5].Text + " ON " + alter[2].Text + " " + string.Concat(alter.Skip(8).Select(x => x.Text));
             var o = new List<Tok>();
             var tops = new Stack<KeyValuePair<int, string>>();
             bool create = FirstWord(src) == "CREATE", identity = false;

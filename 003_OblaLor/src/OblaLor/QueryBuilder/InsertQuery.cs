@@ -37,9 +37,9 @@ namespace OblaLor.QueryBuilder
 						throw new Exception("Parameter's ColumnName is blank");					
 					}
 
-					strQuery += "'";
+					strQuery += "\"";
 					strQuery += Params[i].ColumnName;
-					strQuery += "'";
+					strQuery += "\"";
 				}
 				strQuery += ")";
 			}

@@ -332,12 +332,12 @@ namespace OblaLor.Tools
         }
 
         /// <summary>
-        /// dtEnd is the first day of the following month, and the range below is inclusive.
+        /// dtEnd is the last day of the month, and the range below is inclusive.
         /// </summary>
         public static int WorkDays(int Year, int Month)
         {
             DateTime dtStart = new DateTime(Year, Month, 1);
-            DateTime dtEnd = dtStart.AddDays(DateTime.DaysInMonth(Year, Month));
+            DateTime dtEnd = dtStart.AddDays(DateTime.DaysInMonth(Year, Month) - 1);
             return WorkDays(dtStart, dtEnd);
         }
 

@@ -1,0 +1,115 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using AccpacCOMAPI;
+using Connect.Tests.Sage300Core;
+using Veltato.Sage300.Core;
+using Veltato.Sage300.Core.Connection;
+using Veltato.Sage300.Core.Connection.ODBC;
+using Veltato.Sage300.Core.ExtensionMethods;
+using Veltato.Sage300.Core.Messages;
+using Veltato.Sage300.Core.SuperViews;
+using Veltato.Sage300.Core.SuperViews.AP.Invoices;
+using Veltato.Sage300.Core.SuperViews.AP.Payments;
+using Veltato.Sage300.Core.SuperViews.AP.Vendors;
+using Veltato.Sage300.Core.SuperViews.AR.CustomerGroups;
+using Veltato.Sage300.Core.SuperViews.AR.Customers;
+using Veltato.Sage300.Core.SuperViews.AR.Receipts;
+using Veltato.Sage300.Core.SuperViews.GL.Accounts;
+using Veltato.Sage300.Core.SuperViews.IC.BOM;
+using Veltato.Sage300.Core.SuperViews.IC.Items;
+using Veltato.Sage300.Core.SuperViews.IC.LocationDetails;
+using Veltato.Sage300.Core.SuperViews.IC.OptionalFields;
+using Veltato.Sage300.Core.SuperViews.IC.Pricing;
+using Veltato.Sage300.Core.SuperViews.IC.ReorderQuantities;
+using Veltato.Sage300.Core.SuperViews.OE.Orders;
+using Veltato.Sage300.Core.SuperViews.PO.PurchaseOrders;
+using Veltato.Sage300.Core.SuperViews.PO.VendorContractCosts;
+using Veltato.Sage300.Core.SuperViews.YP;
+using Xunit;
+
+namespace Connect.Tests.Libraries
+{
+    /// <summary>Veltato.Sage300.Core's own jobs (L2) on the Sage 300 and SQL Server stand-ins.</summary>
+    public class Sage300CoreTests : IClassFixture<Sage300StubFolder>
+    {
+        readonly AccpacSession session;
+
+        public Sage300CoreTests(Sage300StubFolder stub)
+        {
+            Environment.SetEnvironmentVariable("SAGE300_STUB_DATA", stub.Folder);
+            SqlStandIn.Start();
+            session = Sage300Session.GetSession("ADMIN", "ADMIN", "SAMLTD");
+        }
+
+        [Fact]
+        public void ConnectionInfoAndBuilderReachTheCompanyDatabase()
+        {
+            var info = new Sage300ConnectionInfo(session);
+            Assert.Equal(new[] { "localhost,14330", "SAMLTD" }, new[] { info.Server, info.Location });
+            Assert.Equal(Sage300ConnectionInfo.DatabaseType.MSSQL, info.DBType);
+
+            ConnectionBuilder.SetStoredCredentials("sa", "StubPass1");
+            IDbConnection connection = Sage300Session.GetIDbConnection();
+            var data = new DataSet();
+            Sage300Session.GetIDbDataAdapter("SELECT CUSTNAME FROM ARCUS WHERE IDCUST = 'C1001'", connection).Fill(data);
+            Assert.Equal("Harbor Hardware", data.Tables[0].Rows[0][0]);
+        }
+
+        [Fact]
+        public void EverySuperViewOpensAndComposesItsViews()
+        {
+            ASuperView[] views = {
+                new APInvoices(session), new APPayments(session), new APVendors(session), new ARCustomerGroups(session), new ARCustomers(session),
+                new ARReceipts(session), new GLAccounts(session), new ICBOM(session), new ICItems(session), new ICLocationDetails(session),
+                new ICOptionalFields(session), new ICPricing(session), new ICReorderQuantities(session), new OECreateOrderFromExistingOrders(session),
+                new OEOrders(session), new POPurchaseOrders(session), new PORequisitions(session), new POVendorContractCosts(session), new YPProcessingCodes(session) };
+
+            Assert.All(views, v => Assert.Equal(v.ParentViewId, v.GetDataSource(v.ParentViewId).ViewID));
+            Assert.Equal("OE0501", views.OfType<OEOrders>().Single().GetDataSource(DataSourceType.DetailOpt).ViewID);
+        }
+
+        [Fact]
+        public void OdbcManagerGivesNothingWhereTheRegistryHasNoOdbcKeys()
+        {
+            // Mono's registry has no SOFTWARE\ODBC: a missing middle key gives null, as for a missing last key.
+            Assert.Null(ODBCManager.GetSystemDSNList());
+            Assert.Null(ODBCManager.GetODBCDrivers());
+        }
+
+        [Fact]
+        public void SessionErrorsGoThroughErrorManagerIntoTheLog()
+        {
+            var errors = new ErrorManager();
+            AccpacDBLink link = session.OpenDBLink(tagDBLinkTypeEnum.DBLINK_COMPANY, tagDBLinkFlagsEnum.DBLINK_FLG_READWRITE);
+            AccpacView view;
+            Exception ex = Record.Exception(() => link.OpenView("XX0000", out view));
+            errors.AddError(ex, session);
+
+            N49Message message = Assert.Single(errors.Messages);
+            Assert.Equal(N49Message.MessageType.Error, message.Type);
+            Assert.Contains("XX0000", message.Message);
+            Assert.Equal(0, session.Errors.Count);
+
+            string folder = Path.Combine(Path.GetTempPath(), "corelog-" + Path.GetRandomFileName());
+            new LoggingExtension(folder).Write(errors.Messages);
+            Assert.Contains("XX0000", File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "logs"), "*.log").Single()));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void DateFormatterConvertsBetweenSageAndDotNetForms()
+        {
+            var date = new DateTime(2025, 6, 5, 14, 37, 12, 450);
+            Assert.Equal("05/06/2025", Sage300DateFormatter.FormatDate(date, Sage300DateFormatter.DateFormat.DDMMYYYY, "/"));
+            Assert.Equal("2025-06-05", Sage300DateFormatter.FormatDate(date, "-"));
+            Assert.Equal("20250605", Sage300DateFormatter.DateTimeToAccpacDate(date));
+            Assert.Equal("14371245", Sage300DateFormatter.DateTimeToAccpacTime(date));
+            Assert.Equal(date.AddMilliseconds(-450), Sage300DateFormatter.AccpacDateTimeToDateTime("20250605", "14371245"));
+            Assert.Equal(DateTime.MinValue, Sage300DateFormatter.AccpacDateToDateTime("0"));
+            Assert.Equal(new DateTime(2025, 6, 5), Sage300DateFormatter.AccpacDataSourceDateToDateTime("05/06/2025"));
+            Assert.Equal(21, Sage300DateFormatter.WorkDays(2025, 6));
+        }
+    }
+}

@@ -170,7 +170,7 @@ namespace Altezo_Connect_V2
                     // Each type except ODBC keeps its database details in a separate
                     // ConnectDatabaseSettings object, which needs its own Save after the main
                     // settings.
-                    if (this.Settings.SettingsType == WebConnectSettingsType.Accpac300)
+                    if (this.Settings.SettingsType == WebConnectSettingsType.Accpac)
                     {
                         ((AccpacServerOptions)this.Settings).ConnectDatabaseSettings.Save();
                     }
@@ -203,7 +203,7 @@ namespace Altezo_Connect_V2
                 if (connectionControl != null)
                 {
                     this.Settings = connectionControl.Settings;
-                    if (this.Settings.SettingsType == WebConnectSettingsType.Accpac300)
+                    if (this.Settings.SettingsType == WebConnectSettingsType.Accpac)
                     {
                         TestSageSettings(this.Settings);
                     }

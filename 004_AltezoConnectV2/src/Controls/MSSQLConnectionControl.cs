@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Altezo_Connect_V2.Data;
 using LorraTo.Security;
 using LorraTo.Settings;
 using LorraTo.Settings.MSSQL;

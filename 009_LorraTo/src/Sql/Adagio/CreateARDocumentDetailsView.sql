@@ -1,0 +1,1 @@
+CREATE VIEW [vARDocumentDetails] AS SELECT * FROM [AR93ACSD]

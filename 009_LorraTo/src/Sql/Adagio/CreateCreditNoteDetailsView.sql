@@ -1,0 +1,1 @@
+CREATE VIEW [vCreditNoteDetails] AS SELECT * FROM [AR93AIND]

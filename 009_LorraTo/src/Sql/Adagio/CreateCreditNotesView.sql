@@ -1,0 +1,1 @@
+CREATE VIEW [vCreditNotes] AS SELECT * FROM [AR93AINH]

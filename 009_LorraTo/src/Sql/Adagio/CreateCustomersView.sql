@@ -1,0 +1,1 @@
+CREATE VIEW [vCustomers] AS SELECT * FROM [AR93ACST]

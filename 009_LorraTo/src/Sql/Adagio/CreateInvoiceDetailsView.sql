@@ -1,0 +1,1 @@
+CREATE VIEW [vInvoiceDetails] AS SELECT * FROM [AR93AIND]

@@ -1,0 +1,1 @@
+CREATE VIEW [vOrderDetails] AS SELECT * FROM [AO93ALIN]

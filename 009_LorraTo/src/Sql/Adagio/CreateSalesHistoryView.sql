@@ -1,0 +1,1 @@
+CREATE VIEW [vSalesHistory] AS SELECT * FROM [AN92AITM]

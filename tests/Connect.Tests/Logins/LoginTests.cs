@@ -138,9 +138,9 @@ namespace Connect.Tests.Logins
             manager.Start(port);
             try
             {
-                Assert.Equal("<XML><LOGIN>Failed</LOGIN></XML>", Send(port, string.Format(update, "wrong")).DocumentElement.OuterXml);
+                Assert.Equal("<XML><LOGIN>Failed</LOGIN></XML>", ServerManagerTests.Send(port, string.Format(update, "wrong")).DocumentElement.OuterXml);
                 Assert.Equal("Lakeside Wholesale", portal.Run("MSSQL", query).SelectSingleNode("//CUSTNAME").InnerText);
-                Send(port, string.Format(update, "secret"));
+                ServerManagerTests.Send(port, string.Format(update, "secret"));
                 Assert.Equal("Gated", portal.Run("MSSQL", query).SelectSingleNode("//CUSTNAME").InnerText);
             }
             finally
@@ -149,29 +149,6 @@ namespace Connect.Tests.Logins
             }
             Assert.Contains("<PASSWORD>*****</PASSWORD>", log.ToString());
             Assert.DoesNotContain("secret", log.ToString());
-        }
-
-        /// <summary>The answer of the service to a client that sends the 8-digit length and the encrypted body, read to the end.</summary>
-        static XmlDocument Send(int port, string xml)
-        {
-            byte[] body = WebEncryptor.EncryptFromString(xml, WebConnectSettings.GetRealKey());
-            var client = new TcpClient { ReceiveTimeout = 30000 };
-            for (int i = 0; !client.Connected; i++)
-            {
-                try { client.Connect("127.0.0.1", port); }
-                catch (SocketException) when (i < 50) { Thread.Sleep(100); }
-            }
-            using (client)
-            {
-                var stream = client.GetStream();
-                stream.Write(Encoding.ASCII.GetBytes(body.Length.ToString("00000000")), 0, 8);
-                stream.Write(body, 0, body.Length);
-                var answer = new MemoryStream();
-                stream.CopyTo(answer);
-                var doc = new XmlDocument();
-                doc.LoadXml(WebEncryptor.DecryptToString(answer.ToArray(), WebConnectSettings.GetRealKey()));
-                return doc;
-            }
         }
     }
 }

@@ -72,8 +72,14 @@ namespace Connect.Tests.Service
         /// <summary>Connects once the listener is up, sends the 8-digit length and the encrypted body, then reads the encrypted answer to the end.</summary>
         XmlDocument Send(string xml, string key = null)
         {
+            return Send(port, xml, key);
+        }
+
+        /// <summary>The answer of the service listening on port (read to the end), for the XML a client sends with key (the settings' own when null).</summary>
+        public static XmlDocument Send(int port, string xml, string key = null)
+        {
             byte[] body = WebEncryptor.EncryptFromString(xml, key == null ? WebConnectSettings.GetRealKey() : Encoding.ASCII.GetBytes(key));
-            var client = new TcpClient { ReceiveTimeout = 30000 };
+            var client = new TcpClient { ReceiveTimeout = 40000 };
             for (int i = 0; !client.Connected; i++)
             {
                 try { client.Connect("127.0.0.1", port); }

@@ -100,31 +100,11 @@ namespace Connect.Tests.Settings
         {
             Accpac.Session.Close();
 
-            string answer = Send("<XML><SOURCE>Accpac</SOURCE><INPUTTYPE>0</INPUTTYPE><TYPE>0</TYPE><VIEW>AR0024</VIEW><LIST><FIELD><NAME>IDCUST</NAME></FIELD></LIST><PAGE>1,1</PAGE></XML>");
+            string answer = ServerManagerTests.Send(port, "<XML><SOURCE>Accpac</SOURCE><INPUTTYPE>0</INPUTTYPE><TYPE>0</TYPE><VIEW>AR0024</VIEW><LIST><FIELD><NAME>IDCUST</NAME></FIELD></LIST><PAGE>1,1</PAGE></XML>").OuterXml;
 
             Assert.Contains(Globals.ServerInvalid, answer);
             WaitFor("Signin successful for Accpac.");
             Assert.True(Accpac.SignedIn && Accpac.Session.IsOpened);
-        }
-
-        string Send(string xml)
-        {
-            byte[] body = WebEncryptor.EncryptFromString(xml, WebConnectSettings.GetRealKey());
-            var client = new TcpClient { ReceiveTimeout = 40000 };
-            for (int i = 0; !client.Connected; i++)
-            {
-                try { client.Connect("127.0.0.1", port); }
-                catch (SocketException) when (i < 50) { Thread.Sleep(100); }
-            }
-            using (client)
-            {
-                var stream = client.GetStream();
-                stream.Write(Encoding.ASCII.GetBytes(body.Length.ToString("00000000")), 0, 8);
-                stream.Write(body, 0, body.Length);
-                var answer = new MemoryStream();
-                stream.CopyTo(answer);
-                return WebEncryptor.DecryptToString(answer.ToArray(), WebConnectSettings.GetRealKey());
-            }
         }
     }
 }

@@ -521,7 +521,7 @@ namespace LorraTo
                         if (options.SettingsType == WebConnectSettingsType.Accpac)
                         {
                             AccpacServerOptions aopts = (AccpacServerOptions)options;
-                            if (!aopts.SignedIn)
+                            if (!aopts.SignedIn && !(winput.InputType == InputType.Command && winput.Type == ConnectionType.UpdateSettings))
                             {
                                 IPortalManager pm = PortalManagerFactory.GetPortalManager(options);
                                 pm.OnSignOnSuccessful += portalManager_startup_SignOnSuccessful;

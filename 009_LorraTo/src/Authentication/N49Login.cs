@@ -435,6 +435,11 @@ namespace LorraTo.Authentication
             };
 
             string sql = "SELECT [ID] FROM [N49Login] WHERE [Password] = @password ";
+            if (account.ID != null)
+            {
+                sql += " AND [ID] = @id ";
+                sqlParameters.Add(new SqlParameter("@id", account.ID.Value));
+            }
             for (int i = 0; i < account.Logins.Count(); i++)
             {
                 if (!string.IsNullOrWhiteSpace(account.Logins.ElementAt(i)))

@@ -120,9 +120,10 @@ namespace LorraTo.Security
                     _DecryptedArray = encoding.GetBytes(_DecryptedText);
                 return TrimData(_DecryptedArray);
             }
-            catch (CryptographicException cex)
+            catch (Exception cex) when (cex is CryptographicException || cex is ArgumentException)
             {
-                if (cex.Message.Contains("Length of the data to decrypt is invalid."))
+                // Mono reports the same short final block as an ArgumentException
+                if (cex is ArgumentException || cex.Message.Contains("Length of the data to decrypt is invalid."))
                 {
                     int _length = data.Length;
                     // This requires integral bytes... so if the length is already a multiple of 8, throw original exception

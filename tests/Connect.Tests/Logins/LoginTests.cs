@@ -116,6 +116,8 @@ namespace Connect.Tests.Logins
 
             Assert.Equal("Failed", Login(source, "jane", "wrong"));
             Assert.Equal("Failed", portal.Run(source, Request(source, 201, "<LOGIN1>jane</LOGIN1><OLDPASSWORD>wrong</OLDPASSWORD><NEWPASSWORD>better</NEWPASSWORD>")).SelectSingleNode("XML/LOGIN").InnerText);
+            new N49Login(portal.Source(source).DatabaseSettings).Import(new[] { new N49Login { Logins = new[] { "john", "", "", "" }, Password = "other", Email = "john@smith.example" } });
+            Assert.Equal("Failed", portal.Run(source, Request(source, 201, "<ID>1</ID><OLDPASSWORD>other</OLDPASSWORD><NEWPASSWORD>better</NEWPASSWORD>")).SelectSingleNode("XML/LOGIN").InnerText);
             Assert.Equal("Failed", Token(source, "other@smith.example"));
             Assert.Equal("Failed", portal.Run(source, Request(source, 203, "<TOKEN>not-a-token</TOKEN><PASSWORD>fresh</PASSWORD>")).SelectSingleNode("XML/LOGIN").InnerText);
             Assert.Equal("1", Login(source, "jane", "secret"));

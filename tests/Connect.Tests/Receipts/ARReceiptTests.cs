@@ -100,7 +100,7 @@ namespace Connect.Tests.Receipts
             try
             {
                 portal.Run("Adagio", Request("C1001", "USD", 1200, Doc(1, "INV0101", 1000), Doc(1, "INV0102", 200)).Replace("Accpac", "Adagio"));
-                Assert.Equal(new[] { "\"C\", \"C1001\", \"20250701\", \"1111\", \"927\", \"Pat Harbor\"", "\"D\", \"INV0101\", 1000", "\"D\", \"INV0102\", 200" },
+                Assert.Equal(new[] { "\"C\", \"C1001\", \"20250701\", \"1111\", \"0927\", \"Pat Harbor\"", "\"D\", \"INV0101\", 1000", "\"D\", \"INV0102\", 200" },
                     File.ReadAllLines(Path.Combine("Export", "cash.csv")));
             }
             finally
@@ -114,7 +114,9 @@ namespace Connect.Tests.Receipts
         {
             Assert.Equal("Node CCName not found in Xml.", portal.Run("Accpac", Request("C1001", "USD", 5).Replace("<CCName>Pat Harbor</CCName>", "")).DocumentElement.InnerText);
             Assert.Equal("Unable to parse Amount node in xml.", portal.Run("Accpac", Request("C1001", "USD", 5, Doc(1, "INV0101", 1).Replace("<AMOUNT>1</AMOUNT>", ""))).DocumentElement.InnerText);
+            string batches = Rows("SELECT COUNT(*) FROM ARBTA");
             Assert.Contains("Currency EUR does not have an associated bank.", portal.Run("Accpac", Request("C1001", "EUR", 5)).SelectSingleNode("XML/Transaction/Error").InnerText);
+            Assert.Equal(batches, Rows("SELECT COUNT(*) FROM ARBTA"));
 
             ((AccpacServerOptions)portal.Source("Accpac")).CheckPaymentCode = null;
             Assert.Equal("Payment codes not set up in Altezo Connect Setup.", portal.Run("Accpac", Request("C1001", "USD", 5)).DocumentElement.InnerText);

@@ -7,6 +7,7 @@ using System.Xml;
 using LorraTo;
 using LorraTo.Security;
 using LorraTo.Settings;
+using LorraTo.Settings.Accpac;
 using Xunit;
 
 namespace Connect.Tests.Service
@@ -30,10 +31,7 @@ namespace Connect.Tests.Service
             Environment.SetEnvironmentVariable("SAGE300_STUB_DATA", Path.Combine(folder, "data"));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PortalSetup.xml"), Path.Combine(folder, "PortalSetup.xml"));
             WebConnectSettings.OptionsLocation = Path.Combine(folder, "PortalSetup.xml");
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            port = FreePort();
             SqlStandIn.Start();
             manager.OnError += (s, e) => { };
             manager.Start(port);
@@ -67,6 +65,38 @@ namespace Connect.Tests.Service
             Assert.NotEmpty(Send(string.Format(Request, "Accpac"), "OTHERKEY").SelectSingleNode("XML/ERROR").InnerText);
             string cut = string.Format(Request, "Accpac").Replace("</XML>", "");
             Assert.EndsWith(" is incomplete.", Send(cut).SelectSingleNode("XML/ERROR").InnerText);
+        }
+
+        [Fact]
+        public void UpdateSettingsMendsAnAccpacSourceThatDidNotStart()
+        {
+            var accpac = (AccpacServerOptions)WebConnectSettings.GetServerSettings().Find(s => s.SettingsType == WebConnectSettingsType.Accpac);
+            accpac.Password = Encryptor.Encrypt("WRONG");
+            accpac.Save();
+            var other = new ServerManager();
+            other.OnError += (s, e) => { };
+            int otherPort = FreePort();
+            other.Start(otherPort);
+            try
+            {
+                string update = "<XML><SOURCE>Accpac</SOURCE><INPUTTYPE>1</INPUTTYPE><TYPE>120</TYPE><LIST><FIELD><NAME>SageUserPassword</NAME><VALUE>ADMIN</VALUE></FIELD></LIST></XML>";
+                Assert.Equal("Success", Send(otherPort, update).DocumentElement.InnerText);
+            }
+            finally
+            {
+                other.Stop();
+            }
+            accpac = (AccpacServerOptions)WebConnectSettings.GetServerSettings().Find(s => s.SettingsType == WebConnectSettingsType.Accpac);
+            Assert.Equal("ADMIN", Encryptor.Decrypt(accpac.Password));
+        }
+
+        static int FreePort()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
         }
 
         /// <summary>Connects once the listener is up, sends the 8-digit length and the encrypted body, then reads the encrypted answer to the end.</summary>

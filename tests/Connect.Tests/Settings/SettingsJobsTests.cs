@@ -58,6 +58,13 @@ namespace Connect.Tests.Settings
             Assert.Null(result.SelectSingleNode("*[contains(name(), 'Password')]"));
         }
 
+        [Fact]
+        public void ABodyEndingInAZeroByteIsRead()
+        {
+            // this request encrypts to a body whose last byte is 0, which the reader trims
+            Assert.Equal("Success", portal.Run("Accpac", string.Format(Command, "Accpac", 121, "") + "\n").DocumentElement.InnerText);
+        }
+
         [Theory]
         [InlineData("Accpac", "Unable to connect to Sql.")]
         [InlineData("Adagio", "Login failed for user 'sa'.")]
@@ -85,6 +92,9 @@ namespace Connect.Tests.Settings
             accpac.Stop();
             accpac.Password = Encryptor.Encrypt("WRONG");
             Assert.StartsWith("Failed: Unable to sign in to Sage.", Test("Accpac"));
+            accpac.Password = Encryptor.Encrypt("ADMIN");
+            accpac.Start();
+            Assert.True(accpac.SignedIn);
         }
     }
 }

@@ -22,11 +22,12 @@ namespace LorraTo.Bridges.Accpac
         private void CreateReceiptBatch(ReceiptTransaction transaction)
         {
             // The batch is inserted first so that it has its number, then given the description that
-            // FindReceiptBatch looks for.
+            // FindReceiptBatch looks for. A currency with no bank fails before the batch is made.
+            var bank = this.GetBank(transaction.CurrencyCode);
             this.batch.RecordCreate(tagViewRecordCreateEnum.VIEW_RECORD_CREATE_INSERT);
             this.batch.Fields.get_FieldByName(Constants.Batch.BatchDescription).Value = this.GetDescription(transaction.CurrencyCode, transaction.PaymentType);
             this.batch.Fields.get_FieldByName(Constants.Batch.BatchDate).Value = transaction.TransactionDate;
-            this.batch.Fields.get_FieldByName(Constants.Batch.Bank).Value = this.GetBank(transaction.CurrencyCode);
+            this.batch.Fields.get_FieldByName(Constants.Batch.Bank).Value = bank;
             this.batch.Fields.get_FieldByName(Constants.Batch.Currency).Value = transaction.CurrencyCode;
             this.batch.Update();
         }

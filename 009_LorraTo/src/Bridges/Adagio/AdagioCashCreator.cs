@@ -29,7 +29,7 @@ namespace LorraTo.Bridges.Adagio
                 var customerNum = rtn.ARCustNo;
                 var date = rtn.TransactionDate.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
                 var cardLast4 = rtn.CardNumber?.Substring(Math.Max(0, rtn.CardNumber.Length - 4));
-                var cardExpiryMMYY = $"{rtn.ExpiryMonth}{rtn.ExpiryYear % 2000}";
+                var cardExpiryMMYY = $"{rtn.ExpiryMonth:00}{rtn.ExpiryYear % 2000:00}";
                 var cardName = new String(rtn.CardName.Take(40).ToArray());
                 var line = $"{WrapStringToCSVOutput(identifier)}, {WrapStringToCSVOutput(customerNum)}, {WrapStringToCSVOutput(date)}, {WrapStringToCSVOutput(cardLast4)}, {WrapStringToCSVOutput(cardExpiryMMYY)}, {WrapStringToCSVOutput(cardName)}";
                 AppendLineToExportFile(line);

@@ -341,8 +341,16 @@ namespace LorraTo.Settings.Accpac
                 string orgId = Encryptor.Decrypt(OrgID).TrimEnd().ToUpper();
 
                 mSession = new AccpacSession();
-                mSession.Init("", cAPPID, cROTO, version);
-                mSession.Open(username, password, orgId, DateTime.Today, 0, "");
+                try
+                {
+                    mSession.Init("", cAPPID, cROTO, version);
+                    mSession.Open(username, password, orgId, DateTime.Today, 0, "");
+                }
+                catch
+                {
+                    mSigningIn = false;
+                    throw;
+                }
                 mSignedIn = true;
                 mSigningIn = false;
             }

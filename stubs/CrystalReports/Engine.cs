@@ -6,7 +6,7 @@ using CrystalDecisions.Shared;
 
 namespace CrystalDecisions.CrystalReports.Engine
 {
-    /// <summary>A report file; the stand-in keeps its name, parameters and tables but renders nothing.</summary>
+    /// <summary>A report file; the stand-in keeps its name and tables, takes parameters and renders nothing.</summary>
     public class ReportDocument
     {
         public DataDefinition DataDefinition { get; } = new DataDefinition();
@@ -39,7 +39,7 @@ namespace CrystalDecisions.CrystalReports.Engine
             get
             {
                 if (!fields.TryGetValue(fieldName, out ParameterFieldDefinition field))
-                    fields[fieldName] = field = new ParameterFieldDefinition { Name = fieldName };
+                    fields[fieldName] = field = new ParameterFieldDefinition();
                 return field;
             }
         }
@@ -47,12 +47,8 @@ namespace CrystalDecisions.CrystalReports.Engine
 
     public class ParameterFieldDefinition
     {
-        public string Name { get; set; }
-        public ParameterValues CurrentValues { get; private set; } = new ParameterValues();
-
         public void ApplyCurrentValues(ParameterValues currentValues)
         {
-            CurrentValues = currentValues;
         }
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Sage 300 COM API (AccpacCOMAPI, session/sign-on managers, container, finder, Raltaza
 // types), written from this project's callers. The interfaces are [ComImport] so that `new AccpacSession()`
 // and `Compose(new object[]{...})` compile as they do against the real interop assemblies; the coclasses
-// are plain managed classes (Engine.cs) working on SQLite databases (Sage300Stub.StubData).
+// are plain managed classes (Session.cs, View.cs) working on SQLite databases (Sage300Stub.StubData).
 using System;
 using System.Runtime.InteropServices;
 
@@ -182,11 +182,9 @@ namespace AccpacContainer
 
     public class AccpacContainerObjectClass : IAccpacContainerObject
     {
-        public string ProgID { get; private set; }
-        public bool Shown { get; private set; }
-        public void Init(string clsid, string progID, string objPathID, string p4, string p5) { ProgID = progID; }
-        public void Show(int hwnd) { Shown = true; }
-        public void Close() { Shown = false; }
+        public void Init(string clsid, string progID, string objPathID, string p4, string p5) { }
+        public void Show(int hwnd) { }
+        public void Close() { }
     }
 }
 

@@ -9,6 +9,7 @@ using System.Xml.Serialization;
 using LorraTo;
 using LorraTo.Settings;
 using LorraTo.Settings.ODBC;
+using Security = LorraTo.Security;
 
 namespace Altezo_Connect_V2
 {
@@ -27,10 +28,10 @@ namespace Altezo_Connect_V2
                 // previously assigned settings are replaced.
                 settings = (ODBCSettings) new ODBCSettings
                 {
-                    AcceptedUrl = LorraTo.Security.Encryptor.Encrypt(this.websiteTextBox.Text.Trim()),
-                    AcceptedIP = LorraTo.Security.Encryptor.Encrypt(Helpers.GetIPAddress(this.websiteTextBox.Text.Trim())),
-                    Source= LorraTo.Security.Encryptor.Encrypt(this.connectionNameTextBox.Text.Trim()), 
-                    DSN= LorraTo.Security.Encryptor.Encrypt(this.odbcDsnTextBox.Text.Trim()), 
+                    AcceptedUrl = Security.Encryptor.Encrypt(this.websiteTextBox.Text.Trim()),
+                    AcceptedIP = Security.Encryptor.Encrypt(Helpers.GetIPAddress(this.websiteTextBox.Text.Trim())),
+                    Source= Security.Encryptor.Encrypt(this.connectionNameTextBox.Text.Trim()), 
+                    DSN= Security.Encryptor.Encrypt(this.odbcDsnTextBox.Text.Trim()), 
                     Parameters = new List<KeyValuePair<string, string>>(),
                 };
                 foreach (DataGridViewRow row in this.parametersDataGridView.Rows)
@@ -39,8 +40,8 @@ namespace Altezo_Connect_V2
                     // new-row line.
                     if (row.Cells[0].Value != null && row.Cells[1].Value != null)
                     {
-                        string Key = LorraTo.Security.Encryptor.Encrypt(row.Cells[0].Value.ToString());
-                        string Value = LorraTo.Security.Encryptor.Encrypt(row.Cells[1].Value.ToString());
+                        string Key = Security.Encryptor.Encrypt(row.Cells[0].Value.ToString());
+                        string Value = Security.Encryptor.Encrypt(row.Cells[1].Value.ToString());
                         var param = new KeyValuePair<string, string>(Key, Value);
                         settings.Parameters.Add(param);
                     }

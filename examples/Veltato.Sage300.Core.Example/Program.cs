@@ -6,7 +6,6 @@ using System.IO;
 using AccpacCOMAPI;
 using Veltato.Sage300.Core;
 using Veltato.Sage300.Core.Connection;
-using Veltato.Sage300.Core.Connection.ODBC;
 using Veltato.Sage300.Core.ExtensionMethods;
 using Veltato.Sage300.Core.Messages;
 using Veltato.Sage300.Core.SuperViews;
@@ -47,11 +46,6 @@ static class Program
         Sage300Session.GetIDbDataAdapter("SELECT IDCUST, CUSTNAME FROM ARCUS", connection).Fill(data);
         foreach (DataRow row in data.Tables[0].Rows)
             Console.WriteLine("  ARCUS over {0}: {1} {2}", connection.GetType().Name, row["IDCUST"], row["CUSTNAME"]);
-
-        // ODBCManager reads the DSNs from the Windows registry (HKLM\SOFTWARE\ODBC\ODBC.INI); Mono's registry has none,
-        // as unixODBC keeps them in odbc.ini.
-        ODBCMngr.ODBCDSN[] dsns = ODBCManager.GetSystemDSNList();
-        Console.WriteLine("ODBCManager system DSNs: {0}", dsns == null ? "none (no ODBC keys in Mono's registry)" : dsns.Length + " (servers " + string.Join(", ", Array.ConvertAll(dsns, d => d.GetDSNServerName())) + ")");
 
         // Each super view opens its views and composes them.
         ASuperView[] superViews = {

@@ -421,9 +421,6 @@ namespace LorraTo.Authentication
 
         private int Authenticate(N49Login account)
         {
-            // A login is the first use of the tables: make them if missing (once they stand, Initialize's insert of the Default instruction fails).
-            try { this.Initialize(); } catch (SqlException) { }
-
             if (!IsN49LoginValid(account))
             {
                 return -1;

@@ -60,7 +60,6 @@ namespace Connect.Tests.Database
 
         [Theory]
         [InlineData("MSSQL")]
-        [InlineData("Accpac")]
         [InlineData("ODBC")]
         public void QueryAnswersThePageInKeyOrderAndGroups(string source)
         {

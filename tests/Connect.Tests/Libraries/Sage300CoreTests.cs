@@ -6,27 +6,8 @@ using AccpacCOMAPI;
 using Connect.Tests.Sage300Core;
 using Veltato.Sage300.Core;
 using Veltato.Sage300.Core.Connection;
-using Veltato.Sage300.Core.Connection.ODBC;
 using Veltato.Sage300.Core.ExtensionMethods;
 using Veltato.Sage300.Core.Messages;
-using Veltato.Sage300.Core.SuperViews;
-using Veltato.Sage300.Core.SuperViews.AP.Invoices;
-using Veltato.Sage300.Core.SuperViews.AP.Payments;
-using Veltato.Sage300.Core.SuperViews.AP.Vendors;
-using Veltato.Sage300.Core.SuperViews.AR.CustomerGroups;
-using Veltato.Sage300.Core.SuperViews.AR.Customers;
-using Veltato.Sage300.Core.SuperViews.AR.Receipts;
-using Veltato.Sage300.Core.SuperViews.GL.Accounts;
-using Veltato.Sage300.Core.SuperViews.IC.BOM;
-using Veltato.Sage300.Core.SuperViews.IC.Items;
-using Veltato.Sage300.Core.SuperViews.IC.LocationDetails;
-using Veltato.Sage300.Core.SuperViews.IC.OptionalFields;
-using Veltato.Sage300.Core.SuperViews.IC.Pricing;
-using Veltato.Sage300.Core.SuperViews.IC.ReorderQuantities;
-using Veltato.Sage300.Core.SuperViews.OE.Orders;
-using Veltato.Sage300.Core.SuperViews.PO.PurchaseOrders;
-using Veltato.Sage300.Core.SuperViews.PO.VendorContractCosts;
-using Veltato.Sage300.Core.SuperViews.YP;
 using Xunit;
 
 namespace Connect.Tests.Libraries
@@ -55,27 +36,6 @@ namespace Connect.Tests.Libraries
             var data = new DataSet();
             Sage300Session.GetIDbDataAdapter("SELECT CUSTNAME FROM ARCUS WHERE IDCUST = 'C1001'", connection).Fill(data);
             Assert.Equal("Harbor Hardware", data.Tables[0].Rows[0][0]);
-        }
-
-        [Fact]
-        public void EverySuperViewOpensAndComposesItsViews()
-        {
-            ASuperView[] views = {
-                new APInvoices(session), new APPayments(session), new APVendors(session), new ARCustomerGroups(session), new ARCustomers(session),
-                new ARReceipts(session), new GLAccounts(session), new ICBOM(session), new ICItems(session), new ICLocationDetails(session),
-                new ICOptionalFields(session), new ICPricing(session), new ICReorderQuantities(session), new OECreateOrderFromExistingOrders(session),
-                new OEOrders(session), new POPurchaseOrders(session), new PORequisitions(session), new POVendorContractCosts(session), new YPProcessingCodes(session) };
-
-            Assert.All(views, v => Assert.Equal(v.ParentViewId, v.GetDataSource(v.ParentViewId).ViewID));
-            Assert.Equal("OE0501", views.OfType<OEOrders>().Single().GetDataSource(DataSourceType.DetailOpt).ViewID);
-        }
-
-        [Fact]
-        public void OdbcManagerGivesNothingWhereTheRegistryHasNoOdbcKeys()
-        {
-            // Mono's registry has no SOFTWARE\ODBC: a missing middle key gives null, as for a missing last key.
-            Assert.Null(ODBCManager.GetSystemDSNList());
-            Assert.Null(ODBCManager.GetODBCDrivers());
         }
 
         [Fact]

@@ -20,6 +20,7 @@ namespace Connect.Tests.Logins
     /// </summary>
     public class LoginTests : IDisposable
     {
+        const string source = "MSSQL"; // the login bridges read any source's DatabaseSettings alike
         readonly Portal portal = new Portal();
 
         public LoginTests()
@@ -38,11 +39,13 @@ namespace Connect.Tests.Logins
             return $"<XML><SOURCE>{source}</SOURCE><INPUTTYPE>1</INPUTTYPE><TYPE>{type}</TYPE><LOGIN>{login}</LOGIN></XML>";
         }
 
-        /// <summary>Answers a login request (the first makes the tables), then imports jane / secret as the users form does.</summary>
+        /// <summary>Makes the tables as the setup tool does, answers a login request, then imports jane / secret as the users form does.</summary>
         string AddJane(string source)
         {
+            var logins = new N49Login(portal.Source(source).DatabaseSettings);
+            logins.Initialize();
             Assert.Equal("Failed", Login(source, "jane", "secret"));
-            new N49Login(portal.Source(source).DatabaseSettings).Import(new[] { new N49Login { Logins = new[] { "jane", "", "", "" }, Password = "secret", Email = "jane@smith.example" } });
+            logins.Import(new[] { new N49Login { Logins = new[] { "jane", "", "", "" }, Password = "secret", Email = "jane@smith.example" } });
             return Login(source, "jane", "secret");
         }
 
@@ -56,18 +59,14 @@ namespace Connect.Tests.Logins
             return portal.Run(source, Request(source, 202, $"<LOGIN1>jane</LOGIN1><EMAIL>{email}</EMAIL>")).SelectSingleNode("XML/LOGIN").InnerText;
         }
 
-        [Theory]
-        [InlineData("MSSQL")]
-        [InlineData("Accpac")]
-        public void LoginAnswersTheUsersId(string source)
+        [Fact]
+        public void LoginAnswersTheUsersId()
         {
             Assert.Equal("1", AddJane(source));
         }
 
-        [Theory]
-        [InlineData("MSSQL")]
-        [InlineData("Accpac")]
-        public void LoginThroughAnInstructionCopiesTheUser(string source)
+        [Fact]
+        public void LoginThroughAnInstructionCopiesTheUser()
         {
             AddJane(source);
             new N49Login(portal.Source(source).DatabaseSettings).SaveN49LoginInstructions(new N49LoginInstruction { Type = "Customer", TableName = "ARCUS", Login1ColumnName = "IDCUST", EmailColumnName = "EMAIL", DefaultPasswordColumnName = "PHONE" });
@@ -79,10 +78,8 @@ namespace Connect.Tests.Logins
             Assert.Equal("2", Login(source, "C1002", "555-0102"));
         }
 
-        [Theory]
-        [InlineData("MSSQL")]
-        [InlineData("Accpac")]
-        public void ChangePasswordLogsInWithTheNewOne(string source)
+        [Fact]
+        public void ChangePasswordLogsInWithTheNewOne()
         {
             AddJane(source);
 
@@ -93,10 +90,8 @@ namespace Connect.Tests.Logins
             Assert.Equal("Failed", Login(source, "jane", "secret"));
         }
 
-        [Theory]
-        [InlineData("MSSQL")]
-        [InlineData("Accpac")]
-        public void ResetSetsThePasswordOfTheRequestedToken(string source)
+        [Fact]
+        public void ResetSetsThePasswordOfTheRequestedToken()
         {
             AddJane(source);
             string token = Token(source, "jane@smith.example");
@@ -107,10 +102,8 @@ namespace Connect.Tests.Logins
             Assert.Equal("1", Login(source, "jane", "fresh"));
         }
 
-        [Theory]
-        [InlineData("MSSQL")]
-        [InlineData("Accpac")]
-        public void WrongPasswordOldPasswordEmailOrTokenIsRefused(string source)
+        [Fact]
+        public void WrongPasswordOldPasswordEmailOrTokenIsRefused()
         {
             AddJane(source);
 

@@ -25,9 +25,9 @@ namespace Connect.Tests.OblaLor
             return new ManualConnectionInfo { Location = "SAMLTD", Server = "127.0.0.1,14330", DBType = DatabaseType.MSSQL, UserID = "sa", Password = password };
         }
 
-        static string NameOf(N49Connection conn, string id)
+        static string NameOf(N49Connection conn, string select)
         {
-            IReader reader = conn.OpenQueryReadOnly(new Query("SELECT CUSTNAME FROM ARCUS WHERE IDCUST = '" + id + "'"));
+            IReader reader = conn.OpenQueryReadOnly(new Query(select));
             string name = reader.Read() ? reader["CUSTNAME"].ToString().Trim() : null;
             reader.Close();
             return name;
@@ -37,19 +37,19 @@ namespace Connect.Tests.OblaLor
         public void ManualMSSQLConnectionSelectsInsertsAndUpdates()
         {
             N49Connection conn = N49ConnectionFactory.Create(N49ConnectionType.MSSQL, Info("StubPass1"));
-            Assert.Equal("Harbor Hardware", NameOf(conn, "C1001"));
+            Assert.Equal("Harbor Hardware", NameOf(conn, "SELECT CUSTNAME FROM ARCUS WHERE IDCUST = 'C1001'"));
 
             Query insert = new Query(false) { TableName = "ARCUS" };
             insert.AddDataParam(new DataParam("IDCUST", "T100", TypeCode.String));
             insert.AddDataParam(new DataParam("CUSTNAME", "Oneil Tools", TypeCode.String));
             conn.ExecuteQuery(insert.Insert());
-            Assert.Equal("Oneil Tools", NameOf(conn, "T100"));
+            Assert.Equal("Oneil Tools", NameOf(conn, "SELECT CUSTNAME FROM ARCUS WHERE IDCUST = 'T100'"));
 
             Query update = new Query(false) { TableName = "ARCUS" };
             update.AddDataParam(new DataParam("CUSTNAME", "Neil Tools", TypeCode.String));
             update.AddWhereCondition(new WhereCondition(new DataParam("IDCUST", "T100", TypeCode.String), WhereCondition.WhereOperator.EQUAL));
             conn.ExecuteQuery(update.Update());
-            Assert.Equal("Neil Tools", NameOf(conn, "T100"));
+            Assert.Equal("Neil Tools", NameOf(conn, "SELECT CUSTNAME FROM ARCUS WHERE IDCUST = 'T100'"));
             conn.Close();
         }
 

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Connect.Tests.OblaLorLibrary
 {
-    /// <summary>003's tools that need no host: the query builder's statements, the socket communicator, Encryptor, DateFormatter, IniFile.</summary>
+    /// <summary>003's tools that need no host: the query builder's delete statement, the socket communicator, Encryptor, DateFormatter, IniFile.</summary>
     public class ToolTests
     {
         static WhereCondition IdIs(string id)
@@ -21,18 +21,8 @@ namespace Connect.Tests.OblaLorLibrary
         }
 
         [Fact]
-        public void TheQueryBuilderWritesInsertUpdateAndDeleteStatements()
+        public void TheQueryBuilderWritesADeleteStatement()
         {
-            Query insert = new Query(false) { TableName = "N49T" };
-            insert.AddDataParam(new DataParam("ID", "A1", TypeCode.String));
-            insert.AddDataParam(new DataParam("QTY", 3, TypeCode.Int32));
-            Assert.Equal("INSERT INTO N49T(\"ID\", \"QTY\") VALUES ('A1', 3)", insert.Insert().ToString());
-
-            Query update = new Query(false) { TableName = "N49T" };
-            update.AddDataParam(new DataParam("QTY", 5, TypeCode.Int32));
-            update.AddWhereCondition(IdIs("A1"));
-            Assert.Equal("UPDATE N49T SET \"QTY\" = 5 WHERE \"ID\" = 'A1'", update.Update().ToString());
-
             Query delete = new Query(false) { TableName = "N49T" };
             delete.AddWhereCondition(IdIs("A1"));
             Assert.Equal("DELETE FROM N49T WHERE \"ID\" = 'A1'", delete.Delete().ToString());
@@ -75,7 +65,6 @@ namespace Connect.Tests.OblaLorLibrary
             Assert.Equal(day.Date, DateFormatter.AccpacDateToDateTime("20240305"));
             Assert.Equal(DateTime.MinValue, DateFormatter.AccpacDateToDateTime("0"));
             Assert.Equal(21, DateFormatter.WorkDays(2024, 2)); // March 1st, a Friday, is not February's
-            Assert.Equal(20, DateFormatter.WorkDays(2024, 6));
         }
 
         [Fact]

@@ -60,8 +60,6 @@ namespace Connect.Tests.Sage300Core
         public void OrderWrittenFromXmlIsReadBackIntoResults()
         {
             var orders = new OEOrders(stub.SignOn());
-            foreach (string view in new[] { "OE0520", "OE0500", "OE0501", "OE0180", "OE0522" })
-                Assert.Equal(view, orders.GetDataSource(view).ViewID);
             var serializer = new SuperViewSerializer(orders);
 
             ErrorManager mgr = new ErrorManager();

@@ -286,7 +286,8 @@ namespace Veltato.Sage300.Core.Connection.ODBC
             // key components to get to the subkey being requested.
             do
             {
-                // A missing segment, middle or final, gives a null result.
+                // If a middle segment is missing, OpenSubKey returns null and the next segment's
+                // call throws. Only a missing final segment gives a null result.
                 iNextNdx = complexKeyStr.IndexOf(@"\", iStartNdx);
                 if (iNextNdx != -1)
                 {
@@ -303,7 +304,7 @@ namespace Veltato.Sage300.Core.Connection.ODBC
                 if (!sKeyStr.Equals(string.Empty))
                     rkWorkingKey = rkWorkingKey.OpenSubKey(sKeyStr, writable);
 
-            } while (iNextNdx != -1 && rkWorkingKey != null);
+            } while (iNextNdx != -1);
 
             return rkWorkingKey;
         }

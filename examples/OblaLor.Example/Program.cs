@@ -174,6 +174,7 @@ static class Program
         client.Connect("127.0.0.1", port);
         client.Send(Encoding.UTF8.GetBytes("hello over 127.0.0.1"));
         Console.WriteLine("SocketCommunicator: port " + port + " received \"" + (received.WaitOne(5000) ? text : "(nothing)") + "\"");
+        client.workSocket.Close();
         server.Close();
 
         // The windowed dataset and grid paging a table.

@@ -12,6 +12,9 @@ namespace Connect.Tests
     /// </summary>
     public static class SqlStandIn
     {
+        /// <summary>The sample company's database on the stand-in, as the shipped settings reach it.</summary>
+        public const string ConnectionString = "Server=127.0.0.1,14330;Database=SAMLTD;User Id=sa;Password=StubPass1";
+
         static SqlStandIn()
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;

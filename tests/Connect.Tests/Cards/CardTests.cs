@@ -97,7 +97,7 @@ namespace Connect.Tests.Cards
         /// <summary>The first row's columns joined with '|', read through the SQL Server stand-in.</summary>
         static string Row(string sql)
         {
-            using (var con = new SqlConnection("Server=127.0.0.1,14330;Database=SAMLTD;User Id=sa;Password=StubPass1"))
+            using (var con = new SqlConnection(SqlStandIn.ConnectionString))
             using (var cmd = new SqlCommand(sql, con))
             {
                 con.Open();

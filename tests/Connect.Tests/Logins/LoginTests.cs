@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -126,10 +124,7 @@ namespace Connect.Tests.Logins
             var log = new StringBuilder();
             var manager = new ServerManager();
             manager.OnMessage += (s, e) => { lock (log) log.AppendLine(e.Message); };
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = ServerManagerTests.FreePort();
             manager.Start(port);
             try
             {

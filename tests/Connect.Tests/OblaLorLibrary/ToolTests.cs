@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using OblaLor;
@@ -31,10 +29,7 @@ namespace Connect.Tests.OblaLorLibrary
         [Fact]
         public void TheSocketCommunicatorSendsToItselfOverTheLoopback()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = Service.ServerManagerTests.FreePort();
             SocketCommunicator server = new SocketCommunicator(), client = new SocketCommunicator();
             ManualResetEvent received = new ManualResetEvent(false);
             string text = null;

@@ -43,7 +43,7 @@ namespace Connect.Tests.Receipts
         /// <summary>The rows a query gives through the SQL Server stand-in, columns joined by "," and rows by ";".</summary>
         static string Rows(string sql)
         {
-            using (var db = new System.Data.SqlClient.SqlConnection("Server=127.0.0.1,14330;Database=SAMLTD;User Id=sa;Password=StubPass1"))
+            using (var db = new System.Data.SqlClient.SqlConnection(SqlStandIn.ConnectionString))
             using (var cmd = new System.Data.SqlClient.SqlCommand(sql, db))
             {
                 db.Open();

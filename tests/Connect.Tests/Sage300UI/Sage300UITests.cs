@@ -29,7 +29,7 @@ namespace Connect.Tests.Sage300UI
         private static DataTable OrderLines(params AccpacDataGridField[] fields)
         {
             using (var grid = new OrderDetailsGrid())
-            using (var connection = new SqlConnection("Server=127.0.0.1,14330;Database=SAMLTD;User Id=sa;Password=StubPass1"))
+            using (var connection = new SqlConnection(SqlStandIn.ConnectionString))
             {
                 grid.Fields.AddRange(fields);
                 grid.LoadData(1, connection);

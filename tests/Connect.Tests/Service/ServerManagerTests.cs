@@ -90,7 +90,8 @@ namespace Connect.Tests.Service
             Assert.Equal("ADMIN", Encryptor.Decrypt(accpac.Password));
         }
 
-        static int FreePort()
+        /// <summary>A port on 127.0.0.1 that nothing listens on.</summary>
+        public static int FreePort()
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -32,10 +30,7 @@ namespace Connect.Tests.Settings
         {
             SqlStandIn.Start();
             portal = new Portal();
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            port = ServerManagerTests.FreePort();
             manager.OnMessage += (s, e) => { lock (messages) messages.Add(e.Message); };
             manager.OnError += (s, e) => { };
             manager.Start(port);

@@ -66,8 +66,8 @@ namespace Altezo_Connect_V2
         /// </summary>
         public static string GetInstalledSageVersion()
         {
-            var version = System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(Veltato.Sage300.Core.Sage300Session.GetInstallDirectory(), "Runtime", "accpac.exe"));
-            return $"{version.FileMajorPart}.{version.FileMinorPart}A";
+            var version = new Version(Veltato.Sage300.Core.Sage300Session.GetVersionNumber());
+            return $"{version.Major}.{version.Minor}A";
         }
 
         /// <summary>

@@ -375,7 +375,9 @@ namespace LorraTo
             {
                 try
                 {
-                    t.Abort();
+                    // A session that is ending is let end: aborting a thread as it exits crashes Mono.
+                    if (!t.Join(1000))
+                        t.Abort();
                 }
                 catch
                 {
@@ -387,7 +389,8 @@ namespace LorraTo
             {
                 mListener.Server.Close();
                 mListener.Stop();
-                mThreadListen.Abort();
+                if (!mThreadListen.Join(1000))
+                    mThreadListen.Abort();
             }
             catch
             {

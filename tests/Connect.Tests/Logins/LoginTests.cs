@@ -137,8 +137,10 @@ namespace Connect.Tests.Logins
             {
                 manager.Stop();
             }
-            Assert.Contains("<PASSWORD>*****</PASSWORD>", log.ToString());
-            Assert.DoesNotContain("secret", log.ToString());
+            string text;
+            lock (log) text = log.ToString();
+            Assert.Contains("<PASSWORD>*****</PASSWORD>", text);
+            Assert.DoesNotContain("secret", text);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -46,11 +47,14 @@ namespace Connect.Tests.Settings
 
         object Call(string method, params object[] args) => typeof(ServerManager).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, args);
 
+        /// <summary>The messages so far, read under the lock that the service's threads add them under.</summary>
+        string[] Messages { get { lock (messages) return messages.ToArray(); } }
+
         void WaitFor(string message)
         {
-            for (int i = 0; i < 100 && !messages.Contains(message); i++)
+            for (int i = 0; i < 100 && !Messages.Contains(message); i++)
                 Thread.Sleep(100);
-            Assert.Contains(message, messages);
+            Assert.Contains(message, Messages);
         }
 
         [Fact]
@@ -61,7 +65,7 @@ namespace Connect.Tests.Settings
             manager.Stop();
 
             Assert.True(done.WaitOne(10000));
-            Assert.Contains("Shutdown complete.  Success: 1 Fail: 0 Timeout: 0", messages);
+            Assert.Contains("Shutdown complete.  Success: 1 Fail: 0 Timeout: 0", Messages);
             Assert.False(Accpac.SignedIn);
         }
 
@@ -71,7 +75,7 @@ namespace Connect.Tests.Settings
             var session = Accpac.Session;
             Call("ResetSession", "Accpac");
 
-            Assert.Contains("Restarting Signin successful for Accpac.", messages);
+            Assert.Contains("Restarting Signin successful for Accpac.", Messages);
             Assert.False(session.IsOpened);
             Assert.True(Accpac.SignedIn && Accpac.Session.IsOpened);
         }

@@ -121,7 +121,10 @@ namespace BrataVio
                     // The value after "Pwd=" is replaced by the same number of asterisks;
                     // "Uid=sa;Pwd=abc;" becomes "Uid=sa;Pwd=***;". The match is case-sensitive.
                     int pwdPosStart = strComment.IndexOf("Pwd=") + 4;
-                    int pwdPosEnd = strComment.IndexOf(";", pwdPosStart);
+                    int lineEnd = strComment.IndexOf("\r\n", pwdPosStart);
+                    if (lineEnd < 0) lineEnd = strComment.Length;
+                    int pwdPosEnd = strComment.IndexOf(";", pwdPosStart, lineEnd - pwdPosStart);
+                    if (pwdPosEnd < 0) pwdPosEnd = lineEnd;
 
                     int pwdLength = pwdPosEnd - pwdPosStart;
 

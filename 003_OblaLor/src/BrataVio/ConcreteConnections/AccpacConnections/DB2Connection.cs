@@ -22,7 +22,7 @@ namespace BrataVio.ConcreteConnections.AccpacConnections
         {
             IDataSet dSet;
 
-            String strQuery = "SELECT * FROM sysobjects Where name = '" + (strTableName ?? String.Empty).Replace("'", "''") + "' ";
+            String strQuery = "SELECT * FROM SYSIBM.SYSTABLES Where UPPER(NAME) = UPPER('" + (strTableName ?? String.Empty).Replace("'", "''") + "') ";
             dSet = this.OpenQuery(strQuery);
             return (dSet.RecordCount > 0);
         }

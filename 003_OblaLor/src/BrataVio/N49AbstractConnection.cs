@@ -149,6 +149,10 @@ namespace BrataVio
 
                 if (field.KeyField)
                 {
+                    if (bKeysDefined)
+                    {
+                        strCondition.Append("AND ");
+                    }
                     bKeysDefined = true;
                     strCondition.Append(field.FieldName);
                     strCondition.Append(" = ");
@@ -200,6 +204,10 @@ namespace BrataVio
                 //Only create the delete query based on keys
                 if (field.KeyField)
                 {
+                    if (bKeysDefined)
+                    {
+                        strCondition.Append("AND ");
+                    }
                     bKeysDefined = true;
                     strCondition.Append(field.FieldName + " = ");
                     if (field.FieldType.Equals(System.TypeCode.String))

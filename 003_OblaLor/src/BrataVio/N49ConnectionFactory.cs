@@ -90,7 +90,7 @@ namespace BrataVio
                     }
                     else
                     {
-                        if (parameters.Length > 3)
+                        if (parameters.Length > 3 && parameters[3] != null)
                         {
                             AConnectionInfo.cCONNECTDIR = parameters[3].ToString();
                         }

@@ -167,7 +167,7 @@ namespace DorleBex.Connections
                     {
                         // If the first GetNewConnection failed before it assigned Connection,
                         // Connection is still null here.
-                        this.RetryConnection(Connection.ConnectionString, ex);
+                        this.RetryConnection(Connection != null ? Connection.ConnectionString : string.Empty, ex);
 
                     }
                     else

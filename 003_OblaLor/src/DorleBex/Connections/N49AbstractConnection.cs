@@ -136,8 +136,8 @@ namespace DorleBex.Connections
         {
             DbConnection cn;
             DbCommand cmd;
-            // The connection is never closed here. It stays open for the returned reader, and the
-            // caller must dispose the reader.
+            // The connection stays open for the returned reader and is closed when the caller
+            // disposes the reader.
             cn = OpenConnectionObject();
 
             cmd = this.GetNewCommand();
@@ -146,10 +146,14 @@ namespace DorleBex.Connections
             try
             {
                 cmd.CommandText = qry.ToString();
-                return cmd.ExecuteReader();
+                return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
             }
             catch (Exception ex)
             {
+                if (cn != null)
+                {
+                    cn.Close();
+                }
                 throw ex;
             }
         }
@@ -315,11 +319,14 @@ namespace DorleBex.Connections
             {
                 if (nextField.KeyField)
                 {
+                    if (whereExists)
+                    {
+                        strWhere += "AND ";
+                    }
                     whereExists = true;
 
                     strField = nextField.FieldValue.ToString().TrimEnd();
-                    // Several key fields are joined without AND, giving "WHERE a = @p0 b = @p1",
-                    // which the server rejects and so makes the method return false.
+                    // Several key fields are joined with AND, giving "WHERE a = @p0 AND b = @p1".
                     strWhere = strWhere + nextField.FieldName + " = ";
 
                     if (nextField.FieldType.Equals(TypeCode.String))
@@ -334,10 +341,14 @@ namespace DorleBex.Connections
             }
             strUpdate = strUpdate.TrimEnd(", ".ToCharArray());
 
-            // When no field is a key field, the UPDATE has no WHERE clause and affects every row.
+            // When no field is a key field, no row can be identified and the UPDATE is not run.
             if (whereExists)
             {
                 strUpdate = strUpdate + " " + strWhere;
+            }
+            else
+            {
+                return false;
             }
 
             try
@@ -371,6 +382,10 @@ namespace DorleBex.Connections
             {
                 if (nextField.KeyField)
                 {
+                    if (whereExists)
+                    {
+                        strWhere += "AND ";
+                    }
                     whereExists = true;
 
                     strWhere = strWhere + nextField.FieldName + " = ";
@@ -390,7 +405,7 @@ namespace DorleBex.Connections
             // When no field is a key field, the DELETE has no WHERE clause and removes every row.
             if (whereExists)
             {
-                strDelete = strDelete + strWhere;
+                strDelete = strDelete + " " + strWhere;
             }
 
             try

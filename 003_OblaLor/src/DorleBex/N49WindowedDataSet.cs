@@ -87,6 +87,7 @@ namespace DorleBex
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message, "Error Encountered");
+                throw;
             }
             
         }
@@ -279,7 +280,7 @@ namespace DorleBex
         public void MoveLast()
         {
             WaitForLoad();
-            mParser.CurrentRowIndex = mParser.NumRows;
+            mParser.CurrentRowIndex = mParser.NumRows - 1;
             if (mCursor.Current != null)
             {
                 mEOF = mBOF = false;
@@ -337,7 +338,7 @@ namespace DorleBex
 
         public bool PageLast()
         {
-            mParser.CurrentRowIndex = mParser.NumRows;
+            mParser.CurrentRowIndex = mParser.NumRows - 1;
             return true;
         }
 
@@ -482,7 +483,7 @@ namespace DorleBex
         public void RejectChanges()
         {   
             mDataSet.RejectChanges();
-            Dirty = false;
+            mDirty = false;
         }
 
         public bool RemoveRow(IDataRow row)
@@ -624,7 +625,7 @@ namespace DorleBex
         public bool GoTo(int iIndex)
         {
             bool bFound = false;
-            bFound = (iIndex < mParser.NumRows && iIndex > 0);
+            bFound = (iIndex < mParser.NumRows && iIndex >= 0);
             mParser.CurrentRowIndex = iIndex;
             return bFound;
         }
@@ -687,6 +688,7 @@ namespace DorleBex
 
         public void Requery()
         {
+            WaitForLoad();
             mLoader.RunWorkerAsync();
         }
 
@@ -1042,6 +1044,7 @@ namespace DorleBex
                 catch (Exception exc)
                 {
                     MessageBox.Show(exc.Message, "Error Encountered");
+                    throw;
                 }
                 mFields = GetFields(mColumnInfo.Tables[0].Columns);
                 mTableName = mInitQuery.Substring(mInitQuery.LastIndexOf("FROM") + 4);
@@ -1070,7 +1073,7 @@ namespace DorleBex
                             openChar = '[';
                         }
                         int rparen2 = val.IndexOf(')', begin);
-                        string FieldName = val.Substring(begin, val.IndexOf(openChar, begin) - begin);
+                        string FieldName = val.Substring(begin, val.IndexOf(openChar == '[' ? ']' : openChar, begin) - begin);
                         FieldName = GetActualFieldName(FieldName);
                         val = val.Substring(0, idx) + "CAST ( [" + FieldName + "] AS VARCHAR ) " + val.Substring(rparen2 + 1);
                     }
@@ -1089,7 +1092,7 @@ namespace DorleBex
                             len = val.IndexOf("=") - begin;
                             if (len < 0)
                             {
-                                len = val.IndexOf("LIKE") -1;
+                                len = val.IndexOf("LIKE") - begin - 1;
                             }
                         }
                         string Field = val.Substring(begin, len);
@@ -1157,7 +1160,7 @@ namespace DorleBex
                 }
                 if (mlTopWindowCurrent != 0)
                 {
-                    strQry += " WHERE " + mAliasedKeyFields[0].FieldName + " NOT IN (SELECT TOP " + mlTopWindowCurrent + " " + mKeyFields[0].FieldName + " " + strStripped.Substring(strStripped.IndexOf("FROM")) + strFilterSQL + " Order By "+mAliasedKeyFields[0].FieldName+") ";
+                    strQry += (string.IsNullOrEmpty(strFilterSQL) ? " WHERE " : " AND ") + mAliasedKeyFields[0].FieldName + " NOT IN (SELECT TOP " + mlTopWindowCurrent + " " + mKeyFields[0].FieldName + " " + strStripped.Substring(strStripped.IndexOf("FROM")) + GetFilterSQL() + " Order By "+mAliasedKeyFields[0].FieldName+") ";
                 }
                 strQry += " ) AS A " + strOrderBy;
                 return strQry;
@@ -1372,7 +1375,7 @@ namespace DorleBex
 
                 RemoveOrderByClause(mInitQuery,ref strOrderBy,ref strStripped);
 
-                string Query=GetCountString() +" WHERE "+flds[0]+" < " + flds[1];
+                string Query=GetCountString() + (string.IsNullOrEmpty(mFilter) ? " WHERE " : " AND ") +flds[0]+" < " + flds[1];
                     DataSet countstuff=new DataSet();
                     DbDataAdapter oda=mConnection.GetNewDataAdapter();
                     DbCommand command=mConnection.GetNewCommand();
@@ -1382,7 +1385,10 @@ namespace DorleBex
                    
                     oda.Fill(countstuff);
                     int idx = -1;
-                    if (countstuff.Tables[0].Rows.Count != 0)
+                    DataSet matchstuff = new DataSet();
+                    command.CommandText = GetCountString() + (string.IsNullOrEmpty(mFilter) ? " WHERE " : " AND ") + flds[0] + " = " + flds[1];
+                    oda.Fill(matchstuff);
+                    if (countstuff.Tables[0].Rows.Count != 0 && long.Parse(matchstuff.Tables[0].Rows[0]["NUMROWS"].ToString()) > 0)
                     {
                         idx = int.Parse(countstuff.Tables[0].Rows[0]["NUMROWS"].ToString());
                         CurrentRowIndex = idx;

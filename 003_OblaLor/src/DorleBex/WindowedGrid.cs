@@ -450,7 +450,7 @@ namespace DorleBex {
 					KeyPressEventArgs k = new KeyPressEventArgs(Convert.ToChar(e.KeyCode));
 					GridKeyPressed(this, k);
 				}
-				switch (e.KeyCode) {
+				switch (DataSource == null ? Keys.None : e.KeyCode) {
 					case Keys.Down:
 						DataSource.MoveNext();
 						break;

@@ -227,7 +227,8 @@ namespace ODBCMngr
 			{
 				// driverName stays null when the Data Sources key is absent; the DSN's own key is
 				// still read.
-				driverName = hkOdbcDataSources.GetValue(dsnName).ToString();
+				object driverValue = hkOdbcDataSources.GetValue(dsnName);
+				if(driverValue != null) driverName = driverValue.ToString();
 				hkOdbcDataSources.Close();
 			}
 
@@ -294,7 +295,7 @@ namespace ODBCMngr
 						
 				// Empty segments from a leading, trailing or doubled backslash are skipped instead
 				// of opened.
-				if (!keyStr.Equals(String.Empty))
+				if (resultKey != null && !keyStr.Equals(String.Empty))
 					resultKey = resultKey.OpenSubKey(keyStr, writable);
 			}while(intPosEnd != -1);
 			

@@ -133,11 +133,11 @@ namespace OblaLor.Activation
                                 string strSelectedTableVersion = selected != null && selected.Attributes["version"] != null ? selected.Attributes["version"].Value.ToString() : string.Empty;
 
                                 // A versioned candidate replaces an unversioned selection.
-                                if (strSelectedTableVersion.Equals(string.Empty) && !strVersion.Equals(string.Empty))
+                                if (strSelectedTableVersion.Equals(string.Empty) && !strTableVersion.Equals(string.Empty))
                                 {
                                     selected = table;
                                 }
-                                else if (strVersion.CompareTo(strSelectedTableVersion) < 0 && strSelectedTableVersion != strVersion)
+                                else if (!strTableVersion.Equals(string.Empty) && strTableVersion.CompareTo(strSelectedTableVersion) < 0)
                                 {
                                     selected = table;
                                 }
@@ -201,9 +201,8 @@ namespace OblaLor.Activation
             set.IgnoreWhitespace = true;
             set.IgnoreComments = true;
             xmlDoc.Load(XmlReader.Create(SchemaFileName, set));
-            // Takes the second top-level node, on the assumption that the XML declaration comes
-            // first. A file without a declaration gives null or the wrong node.
-            root = xmlDoc.ChildNodes[1];
+            // Takes the document element, whether or not an XML declaration precedes it.
+            root = xmlDoc.DocumentElement;
 
             return root;
         }

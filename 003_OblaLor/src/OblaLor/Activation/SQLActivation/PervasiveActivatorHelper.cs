@@ -6,7 +6,7 @@ using System.Collections;
 namespace OblaLor.Activation.SQLActivation
 {
     /// <summary>
-    /// Sends a separate ADD PRIMARY KEY statement for each key field rather than one composite key.
+    /// Sends one ADD PRIMARY KEY statement that covers all key fields as a composite key.
     /// </summary>
     internal class PervasiveActivatorHelper : ASQLActivatorHelper
     {
@@ -16,19 +16,25 @@ namespace OblaLor.Activation.SQLActivation
         }
 
         /// <summary>
-        /// The first statement that fails stops the loop; keys added before it stay in place.
+        /// If the statement fails, the error is handled and false is returned.
         /// </summary>
         public override bool AddPrimaryKey(string TableName, ArrayList alFields)
         {
             try
             {
+                string keys = "";
                 foreach (Field fld in alFields)
                 {
                     if (fld.KeyField)
                     {
-                        string pk = "ALTER TABLE " + TableName + " ADD PRIMARY KEY (" + fld.FieldName + ")";
-                        mCon.ExecuteQuery(pk);
+                        if (keys.Length > 0) keys += ", ";
+                        keys += fld.FieldName;
                     }
+                }
+                if (keys.Length > 0)
+                {
+                    string pk = "ALTER TABLE " + TableName + " ADD PRIMARY KEY (" + keys + ")";
+                    mCon.ExecuteQuery(pk);
                 }
             }
             catch (Exception Ex)

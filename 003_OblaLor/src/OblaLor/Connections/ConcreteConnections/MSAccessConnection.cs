@@ -28,12 +28,10 @@ namespace OblaLor.Connections.ConcreteConnections
 
         public override bool TableExists(string strTableName)
         {
-            IDataSet ds;
-            // Single quotes are doubled so a name containing one stays inside the literal; a null
-            // name becomes an empty search.
-            string strquery = "SELECT * FROM sysobjects Where name = '" + (strTableName ?? string.Empty).Replace("'", "''") + "' ";
-            ds = OpenQuery((Query)strquery);
-            return (ds.RecordCount > 0);
+            // Jet keeps its catalog in MSysObjects, which OLE DB clients may not read, so the
+            // provider's table schema is asked instead.
+            System.Data.DataTable tables = ((OLE.OLEConnection)Connection).OpenConnectionObject().GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Tables, new object[] { null, null, strTableName ?? string.Empty, null });
+            return (tables.Rows.Count > 0);
         }
 
         public override  DBConnectionType ConnectionType 

@@ -314,6 +314,11 @@ namespace OblaLor.ErrorHandler
          tw.Close();
          tw.Dispose();
 
+         if (clearErrors)
+         {
+            ClearErrors();
+         }
+
       }
 
       /// <summary>

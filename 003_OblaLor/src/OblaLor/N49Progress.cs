@@ -31,6 +31,11 @@ namespace OblaLor
 		}
 		#region properties
 		/// <summary>
+		/// The exception DoWork threw on the last run, or null when it finished
+		/// </summary>
+		public Exception Error { get; private set; }
+
+		/// <summary>
 		/// Determine whether currently doing work
 		/// </summary>
 		public bool IsBusy
@@ -115,6 +120,13 @@ namespace OblaLor
 		{
 			//resets job
 			worker.CancelAsync();
+
+			//keeps and logs a failure of the background work, so subscribers can tell it from success
+			Error = e.Error;
+			if(e.Error != null)
+			{
+				Logger.GetInstance().LogExceptionInfo(e.Error);
+			}
 
 			//notify subcriber that we are done
 			if(Completed != null)

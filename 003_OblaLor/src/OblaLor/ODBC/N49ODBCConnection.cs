@@ -180,13 +180,16 @@ namespace OblaLor.ODBC
          try
          {
             m_command.CommandText = qry.ToString();
-            OdbcDataReader dbReader = m_command.ExecuteReader();
+            OdbcDataReader dbReader = m_command.ExecuteReader(
+               connection == m_con ? CommandBehavior.Default : CommandBehavior.CloseConnection);
             N49ODBCDataReader oleReader = new N49ODBCDataReader(dbReader);
             return oleReader;
          }
          catch (Exception exp)
          {
             log.LogStackInfo(exp);
+            if (connection != m_con)
+               connection.Close();
             throw exp;
          }
          finally

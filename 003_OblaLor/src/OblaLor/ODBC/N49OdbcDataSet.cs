@@ -74,7 +74,14 @@ namespace OblaLor.ODBC
          }
 
          // Fill the dataset.
-         m_daGen.Fill(m_dsGen, m_strTableName);
+         try
+         {
+            m_daGen.Fill(m_dsGen, m_strTableName);
+         }
+         finally
+         {
+            dbCon.Close();
+         }
 
          if (qry.IsAccpacQuery)
             m_bContainsAuditInfo = true;
@@ -115,7 +122,14 @@ namespace OblaLor.ODBC
          }
 
          // Fill the dataset.
-         m_daGen.Fill(m_dsGen, m_strTableName);
+         try
+         {
+            m_daGen.Fill(m_dsGen, m_strTableName);
+         }
+         finally
+         {
+            dbCon.Close();
+         }
 
          if (qry.IsAccpacQuery)
             m_bContainsAuditInfo = true;

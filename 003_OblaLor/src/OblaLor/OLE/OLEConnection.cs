@@ -113,7 +113,8 @@ namespace OblaLor.OLE
 		/// <param name="qry">the query object to execute</param>
 		public override void ExecuteQuery(Query qry)
 		{
-         OleDbConnection connection = OpenConnectionObject();
+         OleDbConnection connection = new OleDbConnection(this.ConnectionString);
+         connection.Open();
 			m_command = new OleDbCommand();
 			m_command.Connection = connection;
 			

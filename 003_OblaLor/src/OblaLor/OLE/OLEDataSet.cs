@@ -117,7 +117,7 @@ namespace OblaLor.OLE
          int iAffectedRows = 0;
 
          /* delete this row */
-         m_dsGen.Tables[m_strTableName].Rows.Remove(((AccpacDataRow)row).m_row);
+         ((AccpacDataRow)row).m_row.Delete();
 
          /* this data set is dirty */
          Dirty = true;

@@ -190,8 +190,11 @@ namespace OblaLor.PortCommunication
 
       public void Close()
       {
-         // Throws if Listen was never called, since listenSocket is still null then.
-         listenSocket.Close();
+         // listenSocket is still null if Listen was never called.
+         if (listenSocket != null)
+            listenSocket.Close();
+         if (workSocket != null)
+            workSocket.Close();
       }
 
       /// <summary>
@@ -281,13 +284,12 @@ namespace OblaLor.PortCommunication
             // padding up to the buffer size.
             int bytesReceived = theSocketPacket.Socket.EndReceive(ar);
 
-            if (!theSocketPacket.Socket.Connected)
+            if (bytesReceived == 0 || !theSocketPacket.Socket.Connected)
                return;
 
             /* if there is something in the stream begin another wait for data async. */
             if (theSocketPacket.Socket.Available > 0)
             {
-               CallOnError(new Exception(Encoding.UTF8.GetString(theSocketPacket.ReceiveBuffer)));
                theSocketPacket.AppendAndClear(theSocketPacket.ReceiveBuffer);
 
                theSocketPacket.Socket.BeginReceive(theSocketPacket.ReceiveBuffer, 0,
@@ -296,7 +298,6 @@ namespace OblaLor.PortCommunication
             }
             else
             {
-               CallOnError(new Exception(Encoding.UTF8.GetString(theSocketPacket.ReceiveBuffer)));
                theSocketPacket.AppendAndClear(theSocketPacket.ReceiveBuffer);
 
                /* done receiving, call event */

@@ -55,6 +55,8 @@ namespace OblaLor
         {
             m_bAccpacQuery = false;
             m_strQuery = strQuery;
+            m_WhereConditions = new OblaLor.QueryBuilder.WhereConditionList();
+            m_DataParams = new QueryBuilder.DataParamList();
         }
 
         #region Public Properties

@@ -77,7 +77,7 @@ namespace OblaLor.QueryBuilder
 				else
 				{
 					strQuery += (strOperator);
-					if( condition.DataParameter.DataType == System.TypeCode.String )
+					if( condition.DataParameter.DataType == System.TypeCode.String || condition.DataParameter.DataType == System.TypeCode.Char )
 					{
 						strQuery += "'";
 						strQuery += objValue.ToString().Replace("'", "''");
@@ -103,6 +103,8 @@ namespace OblaLor.QueryBuilder
 				case TypeCode.String:
 				case TypeCode.Char:
 					return objValue.ToString();
+				case TypeCode.DateTime:
+					return "'" + Convert.ToDateTime(objValue, System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'";
 				default:
 					return Convert.ChangeType(objValue, eDataType).ToString();
 			}

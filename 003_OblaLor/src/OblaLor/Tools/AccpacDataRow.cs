@@ -43,7 +43,7 @@ namespace OblaLor.Tools
 
         public static string TimeToAccpacTime(DateTime time)
         {
-            return time.ToString("hhmmss") + time.Millisecond;
+            return time.ToString("HHmmssfff");
         }
         #endregion
 

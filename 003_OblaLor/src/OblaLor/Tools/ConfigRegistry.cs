@@ -121,7 +121,7 @@ namespace OblaLor.Tools
 
         public static object GetRegistryValue(string strKey, string strValueName)
         {
-            return GetRegistryValue(strKey, strValueName, null);
+            return GetRegistryValue(strKey, strValueName, (object)null);
         }
 
         public static object GetRegistryValue(string strKeyPath, string strSubkey,

@@ -74,9 +74,9 @@ namespace OblaLor.Tools
                     return Convert.ToBase64String(ms.ToArray());
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                return e.Message;
+                throw;
             }
         }
 
@@ -107,9 +107,10 @@ namespace OblaLor.Tools
                     return encoding.GetString(ms.ToArray());
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                return e.Message;
+                // A wrong key or damaged text gives an empty string, never text that looks decrypted.
+                return string.Empty;
             }
         }
     }

@@ -167,18 +167,8 @@ namespace OblaLor.Tools
                 if (EOF())
                 {
                     value = false;
-                    while (m_dsCurrentDataRow.m_row.RowState == System.Data.DataRowState.Deleted)
-                    {
-                        m_iIndex--;
-                        if (BOF())
-                        {
-                            m_iIndex = m_dsGen.Tables[m_strTableName].Rows.Count;
-                            m_dsCurrentDataRow = null;
-                            break;
-                        }
-                        else
-                            m_dsCurrentDataRow = new AccpacDataRow(m_dsGen.Tables[m_strTableName].Rows[m_iIndex]);
-                    }
+                    m_iIndex = m_dsGen.Tables[m_strTableName].Rows.Count;
+                    m_dsCurrentDataRow = null;
                 }
                 else
                     m_dsCurrentDataRow = new AccpacDataRow(m_dsGen.Tables[m_strTableName].Rows[m_iIndex]);
@@ -221,20 +211,9 @@ namespace OblaLor.Tools
             {
                 if (BOF())
                 {
-                    m_iIndex++;
-                    m_dsCurrentDataRow = new AccpacDataRow(m_dsGen.Tables[m_strTableName].Rows[m_iIndex]);
-                    while (m_dsCurrentDataRow.m_row.RowState == System.Data.DataRowState.Deleted)
-                    {
-                        m_iIndex++;
-                        if (EOF())
-                        {
-                            m_dsCurrentDataRow = null;
-                            m_iIndex = cBOF;
-                            break;
-                        }
-                        else
-                            m_dsCurrentDataRow = new AccpacDataRow(m_dsGen.Tables[m_strTableName].Rows[m_iIndex]);
-                    }
+                    m_iIndex = cBOF;
+                    m_dsCurrentDataRow = null;
+                    value = false;
                 }
                 else
                 {
@@ -396,6 +375,10 @@ namespace OblaLor.Tools
                 {
                     GoTo(m_dsGen.Tables[m_strTableName].Rows.IndexOf(rows[0]));
 
+                }
+                else
+                {
+                    return null;
                 }
             }
             catch
@@ -685,6 +668,8 @@ namespace OblaLor.Tools
         }
         bool IsChanged(Object OldValue, Object value)
         {
+            if (value == null)
+                return !(OldValue is DBNull);
             if (OldValue.GetType().Equals(typeof(string)))
             {
                 OldValue = OldValue.ToString().TrimEnd();

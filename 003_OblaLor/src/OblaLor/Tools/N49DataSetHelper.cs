@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 
 namespace OblaLor.Tools
 {
@@ -85,7 +86,7 @@ namespace OblaLor.Tools
             String strQry = "INSERT INTO " + strTableName + " VALUES(";
             for (int i = 0; i < row.ItemArray.Length; i++)
             {
-                itemString = row.ItemArray[i].ToString().Trim();
+                itemString = Convert.ToString(row.ItemArray[i], CultureInfo.InvariantCulture).Trim();
                 if (row.Table.Columns[i].DataType.Name.Equals("String"))
                     strQry += "'" + itemString.Replace("'", "''") + "', ";
                 else
@@ -119,7 +120,7 @@ namespace OblaLor.Tools
             strQry = "UPDATE " + strTableName + " SET ";
             for (int i = 0; i < row.ItemArray.Length; i++)
             {
-                itemString = row.ItemArray[i].ToString().Trim();
+                itemString = Convert.ToString(row.ItemArray[i], CultureInfo.InvariantCulture).Trim();
                 strQry += row.Table.Columns[i].ColumnName + " = ";
                 if (row.Table.Columns[i].DataType.Name.Equals("String"))
                     strQry += "'" + itemString.Replace("'", "''") + "' ";
@@ -142,6 +143,8 @@ namespace OblaLor.Tools
             strQry = strQry.TrimEnd(", ".ToCharArray());
             if (bFlag)
                 strQry += " " + strWhere;
+            else
+                return false;
 
             try
             {

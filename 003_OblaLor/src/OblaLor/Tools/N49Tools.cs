@@ -115,7 +115,7 @@ namespace OblaLor.Tools
 			// real arguments begin only after the first space.
 			bool bResult = CreateProcess(
 				SystemPath + "\\regsvr32.exe",
-				"OblaLor /s" + FileName,
+				"OblaLor /s " + FileName,
 				IntPtr.Zero,
 				IntPtr.Zero,
 				false,
@@ -186,7 +186,7 @@ namespace OblaLor.Tools
 
 			bool bResult = CreateProcess(
 				SystemPath + "\\regsvr32.exe",
-				"OblaLor /s " + FilePath,
+				"OblaLor /s \"" + FilePath + "\"",
 				IntPtr.Zero,
 				IntPtr.Zero,
 				false,
@@ -287,9 +287,11 @@ namespace OblaLor.Tools
 		{
 			Microsoft.Win32.RegistryKey RegistryKeyAccpac;
 			Microsoft.Win32.RegistryKey RegistryKeyProgram;
-			// OpenSubKey returns null when the ACCPAC key does not exist under HKCU. The
-			// CreateSubKey call on the next line would then throw a NullReferenceException.
+			// OpenSubKey returns null when the ACCPAC key does not exist under HKCU, so the
+			// key is created in that case.
 			RegistryKeyAccpac = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(cREGISTRY_ACCPAC, true);
+			if (RegistryKeyAccpac == null)
+				RegistryKeyAccpac = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(cREGISTRY_ACCPAC);
 			RegistryKeyProgram = RegistryKeyAccpac.CreateSubKey(strProgName, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
 			RegistryKeyProgram.SetValue(cREGISTRY_HEIGHT, iHeight);
 			RegistryKeyProgram.SetValue(cREGISTRY_LEFT, iLeft);

@@ -40,7 +40,7 @@ namespace OblaLor.Tools
 
         public object GetRegistryValue(string strKey, string strValueName)
         {
-            return GetRegistryValue(strKey, strValueName, null);
+            return GetRegistryValue(strKey, strValueName, (object)null);
         }
 
         /// <summary>

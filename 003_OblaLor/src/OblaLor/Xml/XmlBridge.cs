@@ -130,7 +130,7 @@ namespace OblaLor.Xml
         /// <param name="strValue">Node value</param>
         public void SetNodeValue(string strParentName, string strNodeName, string strValue)
         {
-            XmlNode currentNode = mRoot.SelectSingleNode("descendant::" + strNodeName);
+            XmlNode currentNode = mRoot.SelectSingleNode("descendant::" + strParentName + "/" + strNodeName);
             if(currentNode == null)
             {
                 InsertNode(strParentName, strNodeName, strValue);

@@ -281,19 +281,19 @@ namespace Altezo_Connect_V2
                     error = "Please specify export file name.";
                 }
 
-                var path = System.IO.Path.Combine(directory, fileName);
-                if(!System.IO.File.Exists(path))
+                try
                 {
-                    try
+                    var path = System.IO.Path.Combine(directory, fileName);
+                    if(!System.IO.File.Exists(path))
                     {
                         // Creating an empty file proves the export location is writable. Dispose
                         // releases the handle right away so the file is not left locked.
                         System.IO.File.Create(path).Dispose();
                     }
-                    catch(Exception ex)
-                    {
-                        error = $"Export Settings - {ex.Message}";
-                    }
+                }
+                catch(Exception ex)
+                {
+                    error = string.IsNullOrEmpty(error) ? $"Export Settings - {ex.Message}" : error;
                 }
                 
                 // Nothing is shown on success, because the SQL test above has already shown "SQL

@@ -112,7 +112,8 @@ namespace Altezo_Connect_V2.Controls
             var result = MessageBox.Show("Are you sure you want to remove [" + selectedViewID + "] view?", "Delete confirmation", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
             if (result == DialogResult.Yes && this.UpdateableViews.Any(c => c.ViewID.GetValue() == selectedViewID))
             {
-                // Only the combo box entry is removed; the view stays in UpdateableViews.
+                // The view is removed from both UpdateableViews and the combo box.
+                this.UpdateableViews.RemoveAll(c => c.ViewID.GetValue() == selectedViewID);
                 this.editViewComboBox.Items.RemoveAt(this.editViewComboBox.SelectedIndex);
             }
         }

@@ -208,6 +208,10 @@ namespace Altezo_Connect_V2.Controls
 
         private void resetPasswordLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
+            if (settings == null)
+            {
+                return;
+            }
             var manager = new N49AuthenticationManagerForm(settings.DatabaseSettings);
             manager.ShowDialog();
         }
@@ -239,7 +243,7 @@ namespace Altezo_Connect_V2.Controls
 
                 // Removal goes by Type alone, so every stored instruction sharing that Type is
                 // affected.
-                if(login.RemoveN49LoginInstruction(type))
+                if(login != null && login.RemoveN49LoginInstruction(type))
                 {
                     MessageBox.Show("Removed successfully.");
                     LoadN49LoginInstructions();
@@ -249,6 +253,10 @@ namespace Altezo_Connect_V2.Controls
 
         private void saveInstructionButton_Click(object sender, EventArgs e)
         {
+            if (login == null)
+            {
+                return;
+            }
             foreach (DataGridViewRow row in n49LoginInstructionDataGridView.Rows)
             {
                 bool isEmpty = false;

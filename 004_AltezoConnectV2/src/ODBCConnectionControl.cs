@@ -69,10 +69,7 @@ namespace Altezo_Connect_V2
         public ODBCConnectionControl(LorraTo.Settings.WebConnectSettings settings)
         {
             InitializeComponent();
-            Task.Run(() =>
-            {
-                Helpers.LoadHelpDoc(this.Controls);
-            });
+            Helpers.LoadHelpDoc(this.Controls);
 
             // A null argument means a new connection; otherwise the name box is locked, so the
             // name read back as Source matches originalKey.

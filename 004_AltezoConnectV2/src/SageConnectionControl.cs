@@ -307,6 +307,7 @@ namespace Altezo_Connect_V2
             if (editViewComboBox.SelectedItem == null)
             {
                 editingFieldsGridView.Enabled = false;
+                editingFieldsGridView.DataSource = null;
                 editingFieldsGridView.Rows.Clear();
             }
             else

@@ -163,7 +163,10 @@ namespace Veltato.Sage300.Core.Connection
 
             if (ConnectionBuilder.HasStoredCredentials())
             {
-                connectionString = "Server=" + this.conInfo.Server + ";Database=" + this.conInfo.Location + ";Uid=" + ConnectionBuilder.GetUsername() + ";Pwd=" + ConnectionBuilder.GetPassword() + ";Trusted_Connection=False;MultipleActiveResultSets=True;Persist Security Info=true;Connection Timeout=100;";
+                SqlConnectionStringBuilder csb = new SqlConnectionStringBuilder("Server=" + this.conInfo.Server + ";Database=" + this.conInfo.Location + ";Trusted_Connection=False;MultipleActiveResultSets=True;Persist Security Info=true;Connection Timeout=100;");
+                csb.UserID = ConnectionBuilder.GetUsername();
+                csb.Password = ConnectionBuilder.GetPassword();
+                connectionString = csb.ConnectionString;
             } else
             {
                 connectionString = "Server=" + this.conInfo.Server + ";Database=" + this.conInfo.Location + ";Integrated Security=SSPI;MultipleActiveResultSets=True;Connection Timeout=100;Persist Security Info=true;";

@@ -68,9 +68,9 @@ namespace Veltato.Sage300.Core.Connection
                     return Convert.ToBase64String(ms.ToArray());
                 };
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                throw;
             }
         }
 
@@ -107,9 +107,10 @@ namespace Veltato.Sage300.Core.Connection
                     return encoding.GetString(ms.ToArray());
                 };
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                // A wrong key or damaged text gives an empty string, never text that looks decrypted.
+                return string.Empty;
             }
         }
         #endregion

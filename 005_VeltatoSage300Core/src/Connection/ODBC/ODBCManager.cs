@@ -286,8 +286,8 @@ namespace Veltato.Sage300.Core.Connection.ODBC
             // key components to get to the subkey being requested.
             do
             {
-                // If a middle segment is missing, OpenSubKey returns null and the next segment's
-                // call throws. Only a missing final segment gives a null result.
+                // If any segment is missing, OpenSubKey returns null and the method returns
+                // null.
                 iNextNdx = complexKeyStr.IndexOf(@"\", iStartNdx);
                 if (iNextNdx != -1)
                 {
@@ -302,7 +302,11 @@ namespace Veltato.Sage300.Core.Connection.ODBC
                 // If the key is not an empty string, get the named key instance
                 // relative to the current subkey.
                 if (!sKeyStr.Equals(string.Empty))
+                {
                     rkWorkingKey = rkWorkingKey.OpenSubKey(sKeyStr, writable);
+                    if (rkWorkingKey == null)
+                        return null;
+                }
 
             } while (iNextNdx != -1);
 

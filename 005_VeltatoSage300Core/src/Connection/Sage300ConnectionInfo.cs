@@ -206,9 +206,8 @@ namespace Veltato.Sage300.Core.Connection
             {
                 try
                 {
-                    // The segment before the location is taken as the DSN name; with fewer than
-                    // two segments this throws and the catch below is used.
-                    this.DSNName = strSplit[strSplit.Length - 2];
+                    // The location segment is taken as the DSN name.
+                    this.DSNName = strSplit[strSplit.Length - 1];
                     ODBCMngr.ODBCDSN dsn = Veltato.Sage300.Core.Connection.ODBC.ODBCManager.GetSystemDSN(this.DSNName);
                     this.Server = dsn.GetDSNServerName();
 

@@ -74,9 +74,10 @@ namespace Veltato.Sage300.Core
                     return encoding.GetString(ms.ToArray());
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                return e.Message;
+                // A wrong key or damaged text gives an empty string, never text that looks decrypted.
+                return string.Empty;
             }
         }
     }

@@ -117,7 +117,7 @@ namespace Veltato.Sage300.Core
                 if (!(sDateElements[i] == @"/" && bSlash == false))
                     strDatePattern += sDateElements[i];
 
-                if (sDateElements[i].Length == 1 && sDateElements[i] != @"/")
+                if (sDateElements[i].Length == 1 && char.IsLetter(sDateElements[i][0]))
                     strDatePattern += sDateElements[i];
             }
 
@@ -275,12 +275,14 @@ namespace Veltato.Sage300.Core
                 hour -= 12;
             }
             int minute = dt.Minute;
-            if (minute % 15 == 1)
+            if (minute % 15 >= 8)
             {
                 minute = (minute / 15 + 1) * 15;
                 if (minute == 60)
                 {
                     minute = 0;
+                    hour = hour % 12 + 1;
+                    dt = dt.AddHours(1);
                 }
             }
             else

@@ -179,6 +179,7 @@ namespace Veltato.Sage300.DataGridViews
             this.DataTextBox.TabIndex = 2;
             this.DataTextBox.TextChanged += new System.EventHandler(this.DataTextBox_TextChanged);
             this.DataTextBox.Leave += new System.EventHandler(this.DataTextBox_Leave);
+            this.DataTextBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.DataTextBox_KeyDown);
             // 
             // FinderButton
             // 

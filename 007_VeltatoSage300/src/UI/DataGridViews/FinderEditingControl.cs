@@ -12,7 +12,6 @@ namespace Veltato.Sage300.UI.DataGridViews
         int rowIndex;
         DataGridView parentGridView;
         bool valueChanged;
-        string tempKey;
 
         #region Methods
 
@@ -122,22 +121,6 @@ namespace Veltato.Sage300.UI.DataGridViews
 
         public object GetEditingControlFormattedValue(DataGridViewDataErrorContexts context)
         {
-            // A key typed since the last read replaces the whole text with that one character,
-            // with the caret after it. tempKey is then cleared, so this happens only once per key.
-            if (!String.IsNullOrEmpty(tempKey))
-            {
-                string compare;
-                if (this.parentGridView.CurrentCell.Value == null) { compare = String.Empty; }
-                else { compare = this.parentGridView.CurrentCell.Value.ToString().Trim(); }
-
-                if (!this.Text.Equals(compare.Trim()))
-                {
-                    if (this.parentGridView.CurrentCell.Value != null) { this.Text = this.parentGridView.CurrentCell.Value.ToString().Trim(); }
-                }
-                this.Text = tempKey;
-                this.SelectionStart = tempKey.Length;
-                tempKey = String.Empty;
-            }
             return this.EditingControlFormattedValue;
         }
 
@@ -197,8 +180,14 @@ namespace Veltato.Sage300.UI.DataGridViews
 
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
-            // Only the last typed character is kept. GetEditingControlFormattedValue consumes it.
-            tempKey = e.KeyChar.ToString();
+            // Only the key that starts editing reaches this control, as the grid sends it here and
+            // not to the inner text box. It replaces the text, and later keys go to the text box.
+            if (!Char.IsControl(e.KeyChar))
+            {
+                this.Text = e.KeyChar.ToString();
+                this.SelectionStart = 1;
+                e.Handled = true;
+            }
             base.OnKeyPress(e);
         }
         #endregion

@@ -184,7 +184,7 @@ namespace Veltato.UI.GlobalSettings.Forms
 
             XmlDocument xmlDoc = GlobalSettingsHelper.GetEditSettingsXmlDocument();
 
-            XmlNode companyNode = xmlDoc.SelectSingleNode(string.Format("//ID[@name='{0}']", currentSettings.CompanyID));
+            XmlNode companyNode = xmlDoc.SelectSingleNode(string.Format("//ID[@name={0}]", ToXPathLiteral(currentSettings.CompanyID)));
 
             // Is no longer a node.
             if (companyNode == null)
@@ -235,6 +235,20 @@ namespace Veltato.UI.GlobalSettings.Forms
             }
 
             return false;
+        }
+
+        private static string ToXPathLiteral(string value)
+        {
+            value = value ?? string.Empty;
+            if (!value.Contains("'"))
+            {
+                return "'" + value + "'";
+            }
+            if (!value.Contains("\""))
+            {
+                return "\"" + value + "\"";
+            }
+            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
         }
 
         protected override void Dispose(bool disposing)

@@ -165,8 +165,8 @@ namespace Veltato.UI.Grids.DataGridViewColumnTypes
 		protected override void OnLeave(EventArgs eventargs)
 		{
 			bool success = true;
-			// The column's ValueType decides how the text is parsed; for this column type that is
-			// string, which falls to the default branch and never parses successfully.
+			// The column's ValueType decides how the text is parsed; a string or unset type is
+			// parsed as a double.
 			Type type = this.dataGridView.Columns[dataGridView.CurrentCell.ColumnIndex].ValueType;
 			switch (Type.GetTypeCode(type))
 			{
@@ -178,6 +178,8 @@ namespace Veltato.UI.Grids.DataGridViewColumnTypes
 					// Int32 range is rejected.
 					success = Int32.TryParse(this.Text, out iResult);
 					break;
+				case TypeCode.String:
+				case TypeCode.Empty:
 				case TypeCode.Double:
 					double dblResult;
 					success = Double.TryParse(this.Text, out dblResult);

@@ -139,10 +139,9 @@ namespace Veltato.UI.LegacyTools
         /// <returns></returns>
         public static object GetRegistryValue(string strKey, string strValueName)
         {
-            // The null literal binds to the string overload, which is more specific than object.
-            // So this opens strKey\strValueName under HKCU and returns that key's default value,
-            // or null.
-            return GetRegistryValue(strKey, strValueName, null);
+            // The null is cast to object so the default-value overload is used. It reads
+            // strValueName from the strKey subkey of the product key, or returns null.
+            return GetRegistryValue(strKey, strValueName, (object)null);
         }
 
         public static object GetRegistryValue(string strKeyPath, string strSubkey, string strValueName)

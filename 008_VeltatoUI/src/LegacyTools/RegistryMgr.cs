@@ -115,7 +115,7 @@ namespace Veltato.UI.LegacyTools
             //	get the registry for this application
             RegistryKey objKey = Registry.CurrentUser.OpenSubKey(mRoot + @"\" + Application.ProductName, true);
             //	delete the specified subkey
-            objKey.DeleteSubKey(strSubkey);
+            objKey.DeleteSubKeyTree(strSubkey);
             //	close the subkey
             objKey.Close();
         }

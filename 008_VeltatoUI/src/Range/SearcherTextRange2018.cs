@@ -136,12 +136,14 @@ namespace Veltato.UI.Range
                     Cursor.Current = Cursors.WaitCursor;
                     int time = 0;
                     bool continueLoop = true;
-                    // Sleep runs on the UI thread, so only another thread can clear
-                    // CurrentlyLoading while this loop runs. The first prompt comes after 22
-                    // sleeps, about 11 s. After each OK the prompt comes back every 500 ms.
+                    // Pending UI messages are processed after each sleep, so work marshalled to the
+                    // UI thread can clear CurrentlyLoading while this loop runs. The first prompt
+                    // comes after 22 sleeps, about 11 s. After each OK the prompt comes back every
+                    // 500 ms.
                     while (continueLoop)
                     {
                         System.Threading.Thread.Sleep(500);
+                        Application.DoEvents();
 
                         if (CurrentlyLoading && time > 20)
                         {

@@ -80,8 +80,8 @@ namespace Veltato.UI.Searcher.Forms
             if (e.KeyCode == Keys.F5)
             {
                 DataGridView.BeginEdit(false);
-                SearcherEditingControl editor = ((SearcherEditingControl)DataGridView.EditingControl);
-                editor.InvokeSearcher();
+                SearcherEditingControl editor = DataGridView.EditingControl as SearcherEditingControl;
+                if (editor != null) editor.InvokeSearcher();
             }
             else
             {

@@ -8,7 +8,6 @@ namespace Veltato.UI.Searcher.Forms
         private int rowIndex;
         private DataGridView parentGridView; // holds the grid that hosts the cell being edited.
         private bool valueChanged; // Indicates whether the value of the cell's editing control has changed.
-        private string tempKey;
 
         public void ApplyCellStyleToEditingControl(DataGridViewCellStyle dataGridViewCellStyle)
         {
@@ -67,39 +66,6 @@ namespace Veltato.UI.Searcher.Forms
 
         public object GetEditingControlFormattedValue(DataGridViewDataErrorContexts context)
         {
-            if (!string.IsNullOrEmpty(this.tempKey))
-            {
-                string currentCell;
-                //make sure the previous cell's value is not sitting in the textbox
-                if (parentGridView.CurrentCell.Value == null)
-                {
-                    currentCell = string.Empty;
-                }
-                else
-                {
-                    currentCell = parentGridView.CurrentCell.Value.ToString().Trim();
-                }
-
-                if (!this.Text.Equals(currentCell.Trim()))
-                {
-                    //reset the grid value
-                    if (parentGridView.CurrentCell.Value != null)
-                    {
-                        this.Text = parentGridView.CurrentCell.Value.ToString().Trim();
-                    }
-                }
-
-                //set the control to the pressed key only
-                this.Text = this.tempKey;
-                this.tempKey = string.Empty;
-
-                //move the curser to the end of the string
-                if (this.Text.Length == 1)
-                {
-                    this.SelectionStart = 1;
-                }
-            }
-
             return EditingControlFormattedValue;
         }
 
@@ -140,7 +106,14 @@ namespace Veltato.UI.Searcher.Forms
         //capture what key was pressed and place in temp
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
-            this.tempKey = e.KeyChar.ToString();
+            //only the key that starts editing reaches this control, as the grid sends it here and not
+            //to the inner text box; it replaces the text, and later keys go to the text box
+            if (!char.IsControl(e.KeyChar))
+            {
+                this.Text = e.KeyChar.ToString();
+                this.SelectionStart = 1;
+                e.Handled = true;
+            }
             base.OnKeyPress(e);
         }
     }

@@ -46,9 +46,9 @@ namespace Veltato.UI.Tools
                     return Convert.ToBase64String(objMemoryStream.ToArray());
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                throw;
             }
         }
 
@@ -70,9 +70,10 @@ namespace Veltato.UI.Tools
                     return encoding.GetString(objMemoryStream.ToArray());
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                // A wrong key or damaged text gives an empty string, never text that looks decrypted.
+                return string.Empty;
             }
         }
     }

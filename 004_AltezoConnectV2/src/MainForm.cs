@@ -102,8 +102,8 @@ namespace Altezo_Connect_V2
 
         private void portalUsersButton_Click(object sender, EventArgs e)
         {
-            // Initialize makes the login tables with their Default instruction; once they exist, its
-            // insert of that instruction fails and nothing changes.
+            // Initialize makes the login tables with their Default instruction; once they exist,
+            // nothing changes.
             try { new N49Login(SelectedSettings.DatabaseSettings).Initialize(); }
             catch (SqlException) { }
 

@@ -83,7 +83,7 @@ namespace LorraTo.Authentication
                     )WITH (PAD_INDEX = OFF, STATISTICS_NORECOMPUTE = OFF, IGNORE_DUP_KEY = OFF, ALLOW_ROW_LOCKS = ON, ALLOW_PAGE_LOCKS = ON) ON [PRIMARY]
                     ) ON [PRIMARY] END; ";
             query += System.Environment.NewLine;
-            query += @"INSERT INTO [dbo].[N49LoginInstruction] ([Type] ,[TableName] ,[Login1ColumnName] ,[Login2ColumnName] ,[Login3ColumnName] ,[Login4ColumnName] ,[EmailColumnName] ,[DefaultPasswordColumnName]) ";
+            query += @"IF NOT EXISTS (SELECT * FROM [dbo].[N49LoginInstruction] WHERE [Type] = 'Default') INSERT INTO [dbo].[N49LoginInstruction] ([Type] ,[TableName] ,[Login1ColumnName] ,[Login2ColumnName] ,[Login3ColumnName] ,[Login4ColumnName] ,[EmailColumnName] ,[DefaultPasswordColumnName]) ";
             query += "VALUES ('Default', 'N49Login', 'Login1', 'Login2', 'Login3', 'Login4', 'Email', 'Password');";
 
             ExecuteNonQuery(query);
@@ -144,7 +144,7 @@ namespace LorraTo.Authentication
                 }
 
                 string query = "IF EXISTS(SELECT * FROM [N49Login] WHERE [Login1] = @login1 AND [Login2] = @login2 AND [Login3] = @login3 AND [Login4] = @login4) ";
-                query += "UPDATE [N49Login] SET [Password] = @password, [Email] = @email WHERE [Login1] = @login1 AND [Login2] = @login2 AND [Login3] = @login3 AND [Login4] = @login4";
+                query += "UPDATE [N49Login] SET [Password] = @password, [Email] = COALESCE(@newEmail, [Email]) WHERE [Login1] = @login1 AND [Login2] = @login2 AND [Login3] = @login3 AND [Login4] = @login4";
                 query += " ELSE ";
                 query += "INSERT INTO [N49Login] ([Login1], [Login2], [Login3], [Login4], [Password], [Email]) VALUES ";
                 query += "(@login1, @login2, @login3, @login4, @password, @email);";
@@ -152,7 +152,8 @@ namespace LorraTo.Authentication
                 var sqlParameters = new List<SqlParameter>()
                 {
                     new SqlParameter("@password", Hash(account.Password)),
-                    new SqlParameter("@email", account.Email ?? string.Empty)
+                    new SqlParameter("@email", account.Email ?? string.Empty),
+                    new SqlParameter("@newEmail", (object)account.Email ?? DBNull.Value)
                 };
 
                 for (int i = 0; i < account.Logins.Count(); i++)
@@ -453,7 +454,7 @@ namespace LorraTo.Authentication
 
         public XmlDocument Login(string[] logins, string password)
         {
-            if (logins.Length != 0)
+            if (logins.Length != 0 && !logins.All(x => string.IsNullOrWhiteSpace(x)))
             {
                 string query = "SELECT [ID] FROM [N49Login] WHERE [Password] = @password ";
                 List<SqlParameter> sqlParameters = new List<SqlParameter>()
@@ -572,16 +573,33 @@ namespace LorraTo.Authentication
             return this.GetN49LoginStatusXML(false);
         }
 
+        private static readonly byte[] securityTokenKey = new HMACSHA256().Key;
+
+        private static string SignSecurityToken(string payload)
+        {
+            using (var hmac = new HMACSHA256(securityTokenKey))
+            {
+                return Convert.ToBase64String(hmac.ComputeHash(Encoding.Unicode.GetBytes(payload)));
+            }
+        }
+
         private string GenerateSecurityToken(int id, string email)
         {
-            return Convert.ToBase64String(Encoding.Unicode.GetBytes($"[{GenerateRandomString()}]{id}{delimiter}{email}"));
+            var payload = $"[{GenerateRandomString()}]{id}{delimiter}{email}";
+            return Convert.ToBase64String(Encoding.Unicode.GetBytes($"{payload}[{SignSecurityToken(payload)}]"));
         }
 
         private string DecryptSecurityTokenToIDAndEmail(string token)
         {
             try
             {
-                return Regex.Replace(Encoding.Unicode.GetString(Convert.FromBase64String(token)), "\\[.*?\\]", string.Empty, RegexOptions.Singleline);
+                var text = Encoding.Unicode.GetString(Convert.FromBase64String(token));
+                var index = text.LastIndexOf('[');
+                if (index < 0 || text.Substring(index) != $"[{SignSecurityToken(text.Substring(0, index))}]")
+                {
+                    return string.Empty;
+                }
+                return Regex.Replace(text, "\\[.*?\\]", string.Empty, RegexOptions.Singleline);
             }
 
             catch { return string.Empty; }

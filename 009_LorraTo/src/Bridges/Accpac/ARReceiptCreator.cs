@@ -124,8 +124,11 @@ namespace LorraTo.Bridges.Accpac
             // the front. The finally block dequeues only when its own id is at the front. If a
             // caller's id is left in the queue without being dequeued, every later caller waits
             // forever.
-            queue.Enqueue(id);
-            while (queue.Peek() != id)
+            lock (queue)
+            {
+                queue.Enqueue(id);
+            }
+            while (PeekQueue() != id)
             {
                 System.Threading.Thread.Sleep(100);
             }
@@ -154,6 +157,7 @@ namespace LorraTo.Bridges.Accpac
                         // FindReceiptBatch returns -1 when no open batch matches. Any other value
                         // is a CNTBTCH read from ARBTA.
                         decimal batchNumber = FindReceiptBatch(transaction);
+                        string autoApplyError = null;
                         if (batchNumber != -1)
                         {
                             GoToReceiptBatch(transaction, batchNumber);
@@ -251,10 +255,9 @@ namespace LorraTo.Bridges.Accpac
                                             }
                                         }
                                         break;
-                                    // AutoApply marks every document in the transaction as
-                                    // successful on success. This includes documents of other
-                                    // types, so it can overwrite failure flags set by earlier
-                                    // branches.
+                                    // AutoApply marks only the auto-apply documents as
+                                    // successful on success; other types keep the flags set by
+                                    // their own branches.
                                     case ReceiptDocument.TransactionType.AutoApply:
                                         //This means the transaction has Regular Documents.
                                         try
@@ -262,14 +265,16 @@ namespace LorraTo.Bridges.Accpac
                                             CreateAutoApply(transaction);
                                             transaction.ProcessSuccessful = true;
                                             transaction.ProcessMessage = "Document processed without errors.";
-                                            transaction.Documents.ForEach(c => c.ProcessSuccessful = true);
-                                            transaction.Documents.ForEach(c => c.ProcessMessage = "Document processed without errors.");
+                                            var autoApplied = transaction.Documents.Where(c => c.TransType == ReceiptDocument.TransactionType.AutoApply).ToList();
+                                            autoApplied.ForEach(c => c.ProcessSuccessful = true);
+                                            autoApplied.ForEach(c => c.ProcessMessage = "Document processed without errors.");
                                         }
                                         catch (Exception e)
                                         {
                                             var error = HandleError(this.appliedReceipts, e);
                                             transaction.ProcessSuccessful = false;
                                             transaction.ProcessMessage = error.Message;
+                                            autoApplyError = error.Message;
                                             CallOnMessage($"Error with auto apply: {e.Message} {error.Message}");
                                         }
                                         break;
@@ -286,8 +291,8 @@ namespace LorraTo.Bridges.Accpac
                         // This is reached even when individual documents failed, because
                         // per-document failures are caught inside the switch. The final report
                         // combines the two results in the loop below.
-                        transaction.ProcessSuccessful = true;
-                        transaction.ProcessMessage = "Transaction processed without errors.";
+                        transaction.ProcessSuccessful = autoApplyError == null;
+                        transaction.ProcessMessage = autoApplyError ?? "Transaction processed without errors.";
                     }
                     catch (System.Exception e)
                     {
@@ -376,8 +381,11 @@ namespace LorraTo.Bridges.Accpac
             {
                 // This is the only place an id leaves the queue. It runs on success, on the early
                 // payment-code exception and on any failure while building the XML.
-                if (queue.Count > 0 && queue.Peek().Equals(id))
-                    queue.Dequeue();
+                lock (queue)
+                {
+                    if (queue.Count > 0 && queue.Peek().Equals(id))
+                        queue.Dequeue();
+                }
             }
             
             
@@ -404,6 +412,14 @@ namespace LorraTo.Bridges.Accpac
             appliedErrorNode.InnerText = string.Join(Environment.NewLine, errorItems.ToArray());
 
             return appliedErrorNode;
+        }
+
+        private static Guid PeekQueue()
+        {
+            lock (queue)
+            {
+                return queue.Peek();
+            }
         }
 
         private XmlNode CreateNode(XmlDocument doc, string nodeName, string nodeText)

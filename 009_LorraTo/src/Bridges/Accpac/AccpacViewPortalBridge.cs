@@ -66,7 +66,7 @@ namespace LorraTo.Bridges.Accpac
                 ProcessView(aView, this.Input.GetDocument());
 
                 step = "Go to page";
-                GoToPage(aView, this.Input.Page, this.Input.EntriesPerPage);
+                iSuccess = iSuccess && SkipToPage(aView, this.Input.Page, this.Input.EntriesPerPage);
                 iResults = 1;
 
                 step = "Fetching Results";
@@ -340,6 +340,17 @@ namespace LorraTo.Bridges.Accpac
             }
         }
 
+        private bool SkipToPage(AccpacView view, int iStartPage, int iEntriesPerPage)
+        {
+            int iStartResults = ((iStartPage - 1) * iEntriesPerPage);
+            for (int i = 0; i < iStartResults; i++)
+            {
+                if (!view.Fetch())
+                    return false;
+            }
+            return true;
+        }
+
         private AltezoQueryOutput FetchViewResults(AccpacView view)
         {
             string step;
@@ -349,16 +360,15 @@ namespace LorraTo.Bridges.Accpac
             bool bAscending = (this.Input.SortTypes[0] == Sort.Ascending);
 
             step = "Filter first criteria";
-            FilterAccpacView(view, this.Input.Filter, this.Input.Key, bAscending);
+            bool iSuccess = FilterAccpacView(view, this.Input.Filter, this.Input.Key, bAscending);
 
             step = "Go to page";
-            GoToPage(view, this.Input.Page, this.Input.EntriesPerPage);
+            iSuccess = iSuccess && SkipToPage(view, this.Input.Page, this.Input.EntriesPerPage);
 
             iResults = 1;
 
-            bool iSuccess;
             step = "Fetching Results";
-            while ((iSuccess = view.Fetch()))
+            while (iSuccess)
             {
                 step = "New Results";
                 Results rCurrent = new Results();
@@ -394,6 +404,7 @@ namespace LorraTo.Bridges.Accpac
                 else
                     iResults++;
                 step = "Finished Entry, fetching next result.";
+                iSuccess = view.Fetch();
             }
 
             if (!iSuccess && iResults == 1)
@@ -564,8 +575,8 @@ namespace LorraTo.Bridges.Accpac
         {
             bool bBreak;
             int iStartResults = ((iStartPage - 1) * iEntriesPerPage);
-            bBreak = true;
-            int i = 1;
+            bBreak = iStartResults > 0;
+            int i = 0;
             while (bBreak && viewHeader.Fetch())
             {
 

@@ -138,9 +138,9 @@ namespace LorraTo.Bridges.Accpac.Serializer
         /// <returns></returns>
         protected string GetBaseViewId(XmlDocument xmlDoc)
         {
-            // ChildNodes[0] is the first node of any kind, so a request that begins with an XML
-            // declaration or comment yields that node's name rather than the view id.
-            return xmlDoc.ChildNodes[0].Name;
+            // DocumentElement is the root element, so a leading XML declaration or comment is
+            // skipped and the view id is taken from the root's name.
+            return xmlDoc.DocumentElement.Name;
         }
 
         /// <summary>

@@ -107,7 +107,7 @@ namespace LorraTo.Bridges.Database
                 if (reverseSort)
                 {
                     string checkStr = "DESC";
-                    if ((this.Input.SortTypes.Length > 1 || (ctr < this.Input.SortTypes.Length && ctr == keys.Length - 1)) && GetSortType(this.Input.SortTypes[ctr]).Equals(checkStr))
+                    if (sortTypeKey.Equals(checkStr))
                     {
                         checkStr = "ASC";
                     }

@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using LorraTo.Input;
@@ -162,10 +164,10 @@ namespace LorraTo.Bridges.Database
             }
 
             sb.Append("insert into ");
-            sb.Append(this.Input.View);
+            sb.Append(QuoteIdentifier(this.Input.View));
             sb.Append("(");
 
-            sb.Append(string.Join(",", command.Fields));
+            sb.Append(string.Join(",", command.Fields.Select(QuoteIdentifier)));
 
             sb.Append(")");
             sb.Append(" values ");
@@ -180,12 +182,39 @@ namespace LorraTo.Bridges.Database
                 List<string> clauses = new List<string>();
                 for (int ctr = 0; ctr < command.Fields.Length; ctr++)
                 {
-                    clauses.Add($"{command.Fields[ctr]} = {values[ctr]}");
+                    if (string.Equals(values[ctr].Trim(), "NULL", StringComparison.OrdinalIgnoreCase))
+                    {
+                        clauses.Add($"{QuoteIdentifier(command.Fields[ctr])} IS NULL");
+                    }
+                    else
+                    {
+                        clauses.Add($"{QuoteIdentifier(command.Fields[ctr])} = {values[ctr]}");
+                    }
                 }
-                resultQueryString = $"SELECT {command.Key} FROM {this.Input.View} WHERE {string.Join(" AND ", clauses)};";
+                resultQueryString = $"SELECT {string.Join(",", command.Key.Split(',').Select(QuoteIdentifier))} FROM {QuoteIdentifier(this.Input.View)} WHERE {string.Join(" AND ", clauses)};";
             }
 
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// Quotes a possibly multi-part identifier so it is read as a name only.
+        /// </summary>
+        /// <param name="name">The identifier, optionally dotted or bracketed.</param>
+        /// <returns>The bracketed identifier.</returns>
+        private static string QuoteIdentifier(string name)
+        {
+            string[] parts = name.Split('.');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                string part = parts[i].Trim();
+                if (part.Length > 1 && part[0] == '[' && part[part.Length - 1] == ']')
+                {
+                    part = part.Substring(1, part.Length - 2).Replace("]]", "]");
+                }
+                parts[i] = "[" + part.Replace("]", "]]") + "]";
+            }
+            return string.Join(".", parts);
         }
     }
 }

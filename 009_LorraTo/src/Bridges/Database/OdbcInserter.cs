@@ -141,6 +141,14 @@ namespace LorraTo.Bridges.Database
                 fieldValues[index] = fieldValue;
             }
 
+            foreach (string field in command.Fields)
+            {
+                if (!IsValidIdentifier(field))
+                {
+                    throw new Exception("Insert command contains a field name that is not valid.");
+                }
+            }
+
             query.Append("insert into ");
             query.Append(Input.View);
             query.Append("(");
@@ -157,11 +165,47 @@ namespace LorraTo.Bridges.Database
                 List<string> conditions = new List<string>();
                 for( int index = 0; index < command.Fields.Length; index++ )
                 {
-                    conditions.Add(string.Format("{0} = {1}", command.Fields[index], fieldValues[index]));
+                    conditions.Add(string.Format(fieldValues[index].Trim().Equals("NULL", StringComparison.OrdinalIgnoreCase) ? "{0} IS NULL" : "{0} = {1}", command.Fields[index], fieldValues[index]));
+                }
+                foreach (string keyPart in command.Key.Split(','))
+                {
+                    if (!IsValidIdentifier(keyPart))
+                    {
+                        throw new Exception("Insert command contains a key that is not valid.");
+                    }
                 }
                 resultQueryString = string.Format("SELECT {0} FROM {1} WHERE {2};", command.Key, Input.View, string.Join(" AND ", conditions));
             }
             return query.ToString();
+        }
+
+        private static bool IsValidIdentifier(string name)
+        {
+            if (string.IsNullOrWhiteSpace(name))
+            {
+                return false;
+            }
+            foreach (string rawPart in name.Trim().Split('.'))
+            {
+                string part = rawPart.Trim();
+                // A bracketed or double-quoted part is one quoted name.
+                if (part.Length > 2 && ((part[0] == '[' && part.IndexOf(']') == part.Length - 1) || (part[0] == '"' && part.IndexOf('"', 1) == part.Length - 1)))
+                {
+                    continue;
+                }
+                if (part.Length == 0)
+                {
+                    return false;
+                }
+                foreach (char c in part)
+                {
+                    if (!char.IsLetterOrDigit(c) && c != '_' && c != '$' && c != '#')
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
         }
     }
 }

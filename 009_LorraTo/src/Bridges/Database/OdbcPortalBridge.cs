@@ -332,6 +332,11 @@ namespace LorraTo.Bridges.Database
             retVal.Append(" ORDER BY ");
             retVal.Append(this.GetKeySortStr(""));
 
+            if (!IsSqlSafe(retVal.ToString()))
+            {
+                throw new Exception("Potentially unsafe SQL query detected.  Transaction Cancelled\r\nQuery: " + retVal.ToString());
+            }
+
             int rowCt = 0;
             using (OdbcConnection con = new OdbcConnection(Settings.GetConnectionString()))
             {
@@ -360,7 +365,7 @@ namespace LorraTo.Bridges.Database
         /// <returns>A string representation of the formatted field value</returns>
         private string FormatFieldValue(Type fieldType, object fieldValue)
         {
-            if (fieldType == typeof(DateTime))
+            if (fieldType == typeof(DateTime) && !(fieldValue is DBNull))
             {
                 return Convert.ToDateTime(fieldValue).ToString("MM/dd/yyyy");
             }

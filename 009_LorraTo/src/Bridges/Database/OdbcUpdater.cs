@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data.Odbc;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using LorraTo.Input;
 using LorraTo.Security;
@@ -93,12 +94,15 @@ namespace LorraTo.Bridges.Database {
 				    bool firstOutput = true;
 
 				    foreach (string outp in outputs) {
+                        string column = outp.Trim();
+                        if (!Regex.IsMatch(column, @"^(\*|[A-Za-z_][A-Za-z0-9_]*|\[[^\]]+\])$"))
+                            throw new Exception("Update command contains an invalid output column. (" + column + ")");
                         if (!firstOutput)
                             sb.Append(",");
                         firstOutput = false;
 
                         sb.Append(" INSERTED.");
-					    sb.Append(outp);
+					    sb.Append(column);
 				    }
 				}
 

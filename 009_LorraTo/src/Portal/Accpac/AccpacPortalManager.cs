@@ -82,7 +82,8 @@ namespace LorraTo.Portal.Accpac
             {
                 SignOff signOff = new SignOff(mOptions);
                 signOff.WorkDone += new EventHandler(signOff_WorkDone);
-                CallSessionTask(signOff, new ElapsedEventHandler(timeOutTimer_SignOn_Elapsed));
+                signOff.OnError += new EventHandler<OnErrorEventArgs>(signOff_OnError);
+                CallSessionTask(signOff, new ElapsedEventHandler(timeOutTimer_SignOff_Elapsed));
             }
         }
 
@@ -90,6 +91,13 @@ namespace LorraTo.Portal.Accpac
         {
             timeOutTimer.Stop();
             CallSignOffSuccess();
+        }
+
+        void signOff_OnError(object sender, OnErrorEventArgs e)
+        {
+            timeOutTimer.Stop();
+            e.Options.SigningOff = false;
+            CallSignOffFail(e.Error);
         }
 
 
@@ -108,7 +116,8 @@ namespace LorraTo.Portal.Accpac
             {
                 SignOff signOff = new SignOff(mOptions);
                 signOff.WorkDone += new EventHandler(signOff_WorkDone_Restart);
-                CallSessionTask(signOff, new ElapsedEventHandler(timeOutTimer_SignOn_Elapsed));
+                signOff.OnError += new EventHandler<OnErrorEventArgs>(signOff_OnError_Restart);
+                CallSessionTask(signOff, new ElapsedEventHandler(timeOutTimer_Restart_Elapsed));
             }
         }
 
@@ -119,9 +128,22 @@ namespace LorraTo.Portal.Accpac
             this.SignOnAsync();
         }
 
+        void signOff_OnError_Restart(object sender, OnErrorEventArgs e)
+        {
+            timeOutTimer.Stop();
+            e.Options.SigningOff = false;
+            CallRestartFail(e.Error);
+        }
+
         void timeOutTimer_Restart_Elapsed(object sender, ElapsedEventArgs e)
         {
+            mOptions.SigningOff = false;
             workerThread.Abort();
+            timeOutTimer.Stop();
+            if (OnRestartTimeout != null)
+            {
+                OnRestartTimeout(this, new PortalManagerEventHandler(mOptions));
+            }
         }
 
         abstract class SessionThreadTask
@@ -197,6 +219,10 @@ namespace LorraTo.Portal.Accpac
                 }
                 catch (ThreadAbortException)
                 {
+                }
+                catch (Exception ex)
+                {
+                    CallOnError(HandleError(ex, mOptions.Session), mOptions);
                 }
                 finally
                 {

@@ -53,6 +53,8 @@ namespace LorraTo
                 SetDeleteLogsTimer();
                 foreach (WebConnectSettings settings in settingsList)
                 {
+                  try
+                  {
                     CallOnMessage("Starting " + Security.Encryptor.Decrypt(settings.Source));
                     if (settings.SettingsType == WebConnectSettingsType.Accpac)
                     {
@@ -79,6 +81,11 @@ namespace LorraTo
                     settings.Start();
                     CallOnMessage("Startup Signin successful for " + Security.Encryptor.Decrypt(settings.Source) + ".");
                     mOptions.Add(Security.Encryptor.Decrypt(settings.Source), settings);    
+                  }
+                  catch (Exception ex)
+                  {
+                    CallOnError(ex, null);
+                  }
                 }
             }
             catch (Exception ex)
@@ -314,7 +321,10 @@ namespace LorraTo
                 do
                 {
                     Array.Clear(responseBuilder, 0, bufferSize);
-                    responseCount += netstream.Read(responseBuilder, 0, responseBuilder.Length);
+                    len = netstream.Read(responseBuilder, 0, responseBuilder.Length);
+                    if (len == 0)
+                        break;
+                    responseCount += len;
 
                     dataBuilder.AddRange(WebEncryptor.TrimData(responseBuilder));
                 }

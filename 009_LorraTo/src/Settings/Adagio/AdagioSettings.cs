@@ -60,10 +60,25 @@ namespace LorraTo.Settings.Adagio
             }
             else
             {
-                // On an existing entry both export elements must already be present, or this
-                // throws.
-                optionsNode.SelectSingleNode(cELEMENT_EXPORTFILEDIRECTORY).InnerText = ExportFileDirectory;
-                optionsNode.SelectSingleNode(cELEMENT_EXPORTFILENAME).InnerText = ExportFileName;
+                // On an existing entry any missing export element is added.
+                XmlNode exportDirectoryNode = optionsNode.SelectSingleNode(cELEMENT_EXPORTFILEDIRECTORY);
+                if (exportDirectoryNode != null)
+                {
+                    exportDirectoryNode.InnerText = ExportFileDirectory;
+                }
+                else
+                {
+                    optionsNode.AppendChild(CreateSettingsNode(cELEMENT_EXPORTFILEDIRECTORY, ExportFileDirectory, doc));
+                }
+                XmlNode exportFileNameNode = optionsNode.SelectSingleNode(cELEMENT_EXPORTFILENAME);
+                if (exportFileNameNode != null)
+                {
+                    exportFileNameNode.InnerText = ExportFileName;
+                }
+                else
+                {
+                    optionsNode.AppendChild(CreateSettingsNode(cELEMENT_EXPORTFILENAME, ExportFileName, doc));
+                }
 
                 XmlNode serverUrlNode = optionsNode.SelectSingleNode(cELEMENT_ACCEPTEDURL);
                 if (serverUrlNode != null)

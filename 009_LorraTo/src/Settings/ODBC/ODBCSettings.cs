@@ -207,9 +207,8 @@ namespace LorraTo.Settings.ODBC
             }
             catch (Exception ex)
             {
-                // The thrown message contains the full decrypted connection string, including any
-                // parameter values.
-                throw new Exception(connString + Environment.NewLine + ex.Message);
+                // The thrown message contains the driver's error message only.
+                throw new Exception(ex.Message, ex);
             }
 
         }

@@ -480,9 +480,8 @@ namespace LorraTo.Settings
 			XmlNode optionsNode = FindOptionsNode(doc, this.Source);
 			if (optionsNode != null)
 			{
-				// Removes from the first child of the document, which assumes ROOT is that child;
-				// an XML declaration in front of it would make this call fail.
-				doc.ChildNodes[0].RemoveChild(optionsNode);
+				// Removes the node from whichever element contains it.
+				optionsNode.ParentNode.RemoveChild(optionsNode);
 			}
 			// The file is rewritten even when no matching source was found.
 			doc.Save(OptionsLocation);

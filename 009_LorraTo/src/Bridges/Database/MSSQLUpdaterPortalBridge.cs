@@ -2,6 +2,7 @@ using BrataVio;
 using OblaLor;
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using LorraTo.Input;
 using LorraTo.Security;
@@ -143,6 +144,8 @@ namespace LorraTo.Bridges.Database
                     string[] output = outputNode.InnerText.Split(',');
                     for (int j = 0; j < output.Length; j++)
                     {
+                        if (!Regex.IsMatch(output[j].Trim(), @"^(\*|[A-Za-z_][A-Za-z0-9_]*|\[[^\]]+\])$"))
+                            throw new Exception("Update command contains an invalid output column. (" + output[j].Trim() + ")");
                         if (j > 0)
                         {
                             queryStr.Append(",");

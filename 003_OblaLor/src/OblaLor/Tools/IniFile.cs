@@ -26,9 +26,8 @@ namespace OblaLor.Tools
             try
             {
                 m_doc.Load(XmlReader.Create(FileName, settings));
-                // ChildNodes[1] skips the first node, normally the XML declaration. A file without
-                // a declaration would pick the wrong node.
-                mRoot = m_doc.ChildNodes[1];       
+                // The root element, whether or not an XML declaration precedes it.
+                mRoot = m_doc.DocumentElement;       
 
             }
              catch (Exception ex)

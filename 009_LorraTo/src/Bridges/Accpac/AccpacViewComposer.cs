@@ -201,7 +201,7 @@ namespace LorraTo.Bridges.Accpac
         {
             var doc = new XmlDocument();
             doc.Load(FILE_VIEWCOMPOSITIONS);
-            System.Xml.XmlNode root = doc.ChildNodes[1];
+            System.Xml.XmlNode root = doc.DocumentElement;
 
             System.Xml.XmlNode versionView = root.SelectSingleNode("VERSION" + OblaLor.N49Session.GetVersionNumber());
             System.Xml.XmlNode viewIdNode = versionView.SelectSingleNode(viewId);

@@ -145,7 +145,7 @@ namespace Veltato.Sage300.Serializer
             XmlElement document = docResult.CreateElement("Results");
             docResult.AppendChild(document);
 
-            XmlNode nodeSource = deserializeXml.FirstChild;
+            XmlNode nodeSource = (deserializeXml as XmlDocument)?.DocumentElement ?? deserializeXml.FirstChild;
             DeserializeNode(nodeSource, document, docResult);
             return docResult;
         }
@@ -169,10 +169,8 @@ namespace Veltato.Sage300.Serializer
             try
             {
                 XmlDocument docSerialize = (XmlDocument)oSerialize;
-                // Index 1 skips the XML declaration, so the document must start with a declaration
-                // followed by the root element; without a declaration this picks the wrong node or
-                // throws.
-                XmlNode nodeSerialize = docSerialize.ChildNodes[1];
+                // The root element, whether or not an XML declaration precedes it.
+                XmlNode nodeSerialize = docSerialize.DocumentElement;
                 foreach (XmlNode node in nodeSerialize.ChildNodes)
                 {
                     // Each child of the root is serialized on its own with the same error manager,

@@ -32,9 +32,9 @@ namespace LorraTo.Bridges.Accpac.Serializer
         /// <returns></returns>
         protected override XmlDocument Serialize(SuperViewSerializer serializer, XmlDocument xmlDoc, ErrorManager errorManager, string keyfield)
         {
-            // FirstChild is the first node of any kind, the same node GetBaseViewId read its view
-            // id from.
-            XmlNode node = xmlDoc.FirstChild;
+            // DocumentElement is the root element, the same node GetBaseViewId read its view id
+            // from.
+            XmlNode node = xmlDoc.DocumentElement;
             serializer.Serialize(node, errorManager);
 
             //check errors before getting results/keyfield

@@ -179,7 +179,7 @@ namespace BrataVio
                                                    MessageBoxButtons.YesNo) == DialogResult.Yes) ? true : false;
                     if (bRetry)
                     {
-                        RetryConnection(Connection.ConnectionString, ex);
+                        RetryConnection(Connection != null ? Connection.ConnectionString : string.Empty, ex);
                     }
                     else
                     {
@@ -338,7 +338,7 @@ namespace BrataVio
             bool bRetval = false;
             while (!bRetval)
             {
-                RetryConnection(Connection.ConnectionString, strComment);
+                RetryConnection(Connection != null ? Connection.ConnectionString : string.Empty, strComment);
                 try
                 {
                     GetNewConnection();
@@ -351,7 +351,7 @@ namespace BrataVio
                                                    MessageBoxButtons.YesNo) == DialogResult.Yes) ? true : false;
                     if (bRetry)
                     {
-                        RetryConnection(Connection.ConnectionString, ex);
+                        RetryConnection(Connection != null ? Connection.ConnectionString : string.Empty, ex);
                     }
                     else
                     {

@@ -318,7 +318,7 @@ namespace DorleBex.Connections
             bool success = false;
             while (!success)
             {
-                this.RetryConnection(Connection.ConnectionString, strComment);
+                this.RetryConnection(Connection != null ? Connection.ConnectionString : string.Empty, strComment);
 
                 try
                 {
@@ -330,7 +330,7 @@ namespace DorleBex.Connections
                     bool bRet = (MessageBox.Show("Connection Failed. Would you like to try another account id and password?", "Error.", MessageBoxButtons.YesNo) == DialogResult.Yes);
                     if (bRet)
                     {
-                        this.RetryConnection(Connection.ConnectionString, ex);
+                        this.RetryConnection(Connection != null ? Connection.ConnectionString : string.Empty, ex);
                         
                     }
                     else

@@ -51,7 +51,7 @@ namespace DorleBex.Connections.ConcreteConnections
 
             string strQry =
                 "SELECT * " +
-                "FROM sysobjects Where name = '" + (strTableName ?? string.Empty).Replace("'", "''") + "' ";
+                "FROM SYSIBM.SYSTABLES Where UPPER(NAME) = UPPER('" + (strTableName ?? string.Empty).Replace("'", "''") + "') ";
 
             ds = this.OpenQuery(strQry);
 

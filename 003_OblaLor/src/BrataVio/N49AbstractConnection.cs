@@ -176,6 +176,11 @@ namespace BrataVio
                 strQuery.Append(" ");
                 strQuery.Append(strCondition);
             }
+            else
+            {
+                // No row can be identified without a key field, so the UPDATE is not run.
+                return false;
+            }
             try
             {
                 ExecuteQuery(strQuery.ToString());

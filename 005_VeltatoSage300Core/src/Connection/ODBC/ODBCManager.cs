@@ -225,9 +225,8 @@ namespace Veltato.Sage300.Core.Connection.ODBC
             if (rkDsnList != null)
             {
                 // The driver name for the DSN comes from "ODBC Data Sources". If the DSN is not
-                // listed there, GetValue returns null and ToString throws, so the caller must
-                // handle the exception.
-                sDsnDvr = rkDsnList.GetValue(dsnName).ToString();
+                // listed there, it stays null.
+                sDsnDvr = rkDsnList.GetValue(dsnName)?.ToString();
                 rkDsnList.Close();
             }
 

@@ -96,12 +96,13 @@ namespace OblaLor.ADO
         }
 
         /// <summary>
-        /// Runs a statement with no result set and always closes the shared connection afterwards,
-        /// even on success.
+        /// Runs a statement with no result set on a connection of its own, closed afterwards, so a
+        /// reader on the shared connection stays open.
         /// </summary>
         public override void ExecuteQuery(Query qry)
         {
-            SqlConnection con = OpenConnectionObject();
+            SqlConnection con = new SqlConnection(this.ConnectionString);
+            con.Open();
 
             m_command = new SqlCommand();
             m_command.Connection = con;            
@@ -119,7 +120,6 @@ namespace OblaLor.ADO
             finally
             {
                 m_command = null;
-                // Closes m_con itself, because con is the same object; the next call reopens it.
                 con.Close();
                 con = null;
             }

@@ -58,14 +58,14 @@ namespace OblaLor.QueryBuilder
 				}
 				
 				
-				if ( Params[i].DataType == System.TypeCode.String || Params[i].DataType == System.TypeCode.Char)
+				if ( Params[i].DataType == System.TypeCode.String || Params[i].DataType == System.TypeCode.Char || Params[i].DataType == System.TypeCode.DateTime)
 				{
 					strQuery += "'";
 				}
 
 				strQuery += FormatValue(Params[i].ColumnData, Params[i].DataType).Replace("'", "''");
 					
-				if ( Params[i].DataType == System.TypeCode.String || Params[i].DataType == System.TypeCode.Char)
+				if ( Params[i].DataType == System.TypeCode.String || Params[i].DataType == System.TypeCode.Char || Params[i].DataType == System.TypeCode.DateTime)
 				{
 					strQuery += "'";
 				}
@@ -87,6 +87,8 @@ namespace OblaLor.QueryBuilder
 				case TypeCode.String:
 				case TypeCode.Char:
 					return objValue.ToString();
+				case TypeCode.DateTime:
+					return Convert.ToDateTime(objValue, System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 				default:
 					return Convert.ChangeType(objValue, eDataType).ToString();
 			}

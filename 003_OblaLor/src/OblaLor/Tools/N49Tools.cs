@@ -115,7 +115,7 @@ namespace OblaLor.Tools
 			// real arguments begin only after the first space.
 			bool bResult = CreateProcess(
 				SystemPath + "\\regsvr32.exe",
-				"OblaLor /s " + FileName,
+				"OblaLor /s \"" + FileName + "\"",
 				IntPtr.Zero,
 				IntPtr.Zero,
 				false,
@@ -152,7 +152,7 @@ namespace OblaLor.Tools
 
 			bool bResult = CreateProcess(
 				SystemPath + "\\regsvr32.exe",
-				"OblaLor " + FileName,
+				"OblaLor \"" + FileName + "\"",
 				IntPtr.Zero,
 				IntPtr.Zero,
 				false,

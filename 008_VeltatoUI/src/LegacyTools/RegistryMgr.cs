@@ -44,9 +44,9 @@ namespace Veltato.UI.LegacyTools
         /// <returns></returns>
         public object GetRegistryValue(string strKey, string strValueName)
         {
-            // The null literal binds to the string overload, so this reads the default value of
-            // strKey\strValueName, where strKey is a full HKCU path.
-            return GetRegistryValue(strKey, strValueName, null);
+            // The null is cast to object so the default-value overload reads strValueName from the
+            // strKey subkey of the product key.
+            return GetRegistryValue(strKey, strValueName, (object)null);
         }
 
         public object GetRegistryValue(string strKeyPath, string strSubkey, string strValueName)

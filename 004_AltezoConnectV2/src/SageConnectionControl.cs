@@ -180,7 +180,7 @@ namespace Altezo_Connect_V2
         {
             InitializeComponent();
 
-            Task.Run(() => Helpers.LoadHelpDoc(this.Controls));
+            Helpers.LoadHelpDoc(this.Controls);
             enablePaymentCheckBox.CheckedChanged += EnablePaymentCheckBox_CheckedChanged;
 
             // This is a default for a new connection (false) and is overwritten from the stored

@@ -61,6 +61,7 @@ namespace Altezo_Connect_V2.Controls
             {
                 this.editingFieldsGridView.Enabled = false;
 
+                this.editingFieldsGridView.DataSource = null;
                 this.editingFieldsGridView.Rows.Clear();
 
                 return;

@@ -93,7 +93,7 @@ namespace BrataVio.ConcreteConnections.AccpacConnections
             {
                 try
                 {
-                    DSNName = strSplit[strSplit.Length - 2];
+                    DSNName = strSplit[strSplit.Length - 1];
                     ODBCDSN dsn = ODBCManager.GetSystemDSN(DSNName);
                     Server = dsn.GetDSNServerName();
                     if (Server.Equals(String.Empty))

@@ -111,9 +111,8 @@ namespace OblaLor.Tools
                 {
                     strPattern += arrPattern[i];
                 }
-                // A single "/" is never doubled. Other one-character runs, such as a "." or "-"
-                // separator, are doubled as well.
-                if (arrPattern[i].Length == 1 && !arrPattern[i].Equals("/"))
+                // Single letters are doubled; separators such as "/", "." or "-" are not.
+                if (arrPattern[i].Length == 1 && char.IsLetter(arrPattern[i][0]))
                 {
                     strPattern += arrPattern[i];
                 }
@@ -258,8 +257,8 @@ namespace OblaLor.Tools
             return dt.Hour.ToString("0#") + dt.Minute.ToString("0#") + dt.Second.ToString("0#") + dt.Millisecond.ToString("00#");
         }
         /// <summary>
-        /// Converts to a 12-hour clock and snaps minutes to quarter hours. A minute of 1 past a
-        /// quarter rounds up and other minutes round down, for example 16 gives 30 and 17 gives 15.
+        /// Converts to a 12-hour clock and rounds minutes to the nearest quarter hour, for example
+        /// 52 gives 45 and 53 gives the next hour.
         /// The date part comes from Convert.ToDateTime, which means today.
         /// </summary>
         public static DateTime RoundTime(DateTime dt)
@@ -275,14 +274,15 @@ namespace OblaLor.Tools
             }
 
             int iMinute = dt.Minute;
-            if ((iMinute % 15) == 1) //say 16,31, 46
+            if ((iMinute % 15) >= 8)
             {
                 iMinute = ((iMinute / 15) + 1) * 15;
-                // A minute of 46 rounds to 60 and becomes 0 with the hour unchanged, so 10:46
-                // gives 10:00.
+                // A minute that rounds to 60 becomes 0 of the next hour.
                 if (iMinute == 60)
                 {
                     iMinute = 0;
+                    iHour = iHour % 12 + 1;
+                    dt = dt.AddHours(1);
                 }
             }
             else

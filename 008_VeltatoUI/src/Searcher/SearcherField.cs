@@ -148,7 +148,7 @@ namespace Veltato.UI.Searcher
                 {
                     returnPattern += dateTokens[i];
                 }
-                if (dateTokens[i].Length == 1 && !dateTokens[i].Equals("/"))
+                if (dateTokens[i].Length == 1 && char.IsLetter(dateTokens[i][0]))
                 {
                     returnPattern += dateTokens[i];
                 }

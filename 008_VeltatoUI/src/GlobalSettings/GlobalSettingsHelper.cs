@@ -72,7 +72,7 @@ namespace Veltato.UI.GlobalSettings
         /// </summary>
         internal static GlobalSettingsObject ExtractSQLConnection(XmlDocument xmlDoc, string companyID)
         {
-            XmlNode companyNode = xmlDoc.SelectSingleNode(string.Format("//ID[@name='{0}']", companyID));
+            XmlNode companyNode = xmlDoc.SelectSingleNode(string.Format("//ID[@name={0}]", Forms.ConnectionSettingsForm.ToXPathLiteral(companyID)));
             GlobalSettingsObject gblSettings = new GlobalSettingsObject();
             if (companyNode != null)
             {

@@ -237,7 +237,7 @@ namespace Veltato.UI.GlobalSettings.Forms
             return false;
         }
 
-        private static string ToXPathLiteral(string value)
+        internal static string ToXPathLiteral(string value)
         {
             value = value ?? string.Empty;
             if (!value.Contains("'"))

@@ -87,7 +87,7 @@ namespace Veltato.Sage300.UI.DataGridViews
             {
                 DataGridView.BeginEdit(false);
                 FinderEditingControl c = DataGridView.EditingControl as FinderEditingControl;
-                c.InvokeFinder();
+                if (c != null) c.InvokeFinder();
             }
             else
             {

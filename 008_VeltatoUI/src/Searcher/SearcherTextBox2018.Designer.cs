@@ -41,6 +41,7 @@ namespace Veltato.UI.Searcher
             this.DataTextBox.Size = new System.Drawing.Size(144, 20);
             this.DataTextBox.TabIndex = 4;
             this.DataTextBox.TextChanged += new System.EventHandler(this.DataTextBox_TextChanged);
+            this.DataTextBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.DataTextBox_KeyDown);
             // 
             // SearcherButton
             // 

@@ -39,7 +39,7 @@ namespace LorraTo.Authentication
 
         public N49Login(ConnectDatabaseSettings settings)
         {
-            ConnectionString = "Data Source=" + settings.ServerName + ";Initial Catalog=" + settings.DatabaseName + ";User id=" + settings.DatabaseUsername + ";Password=" + settings.DatabasePassword + ";MultipleActiveResultSets=true;";
+            ConnectionString = new SqlConnectionStringBuilder("Data Source=" + settings.ServerName + ";Initial Catalog=" + settings.DatabaseName + ";MultipleActiveResultSets=true;") { UserID = settings.DatabaseUsername, Password = settings.DatabasePassword }.ConnectionString;
         }
 
         public void Initialize()

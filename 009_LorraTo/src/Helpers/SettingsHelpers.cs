@@ -49,7 +49,7 @@ namespace LorraTo.Helpers
                 string userName = dbSettings.DatabaseUsername;
                 string password = dbSettings.DatabasePassword;
 
-                System.Data.SqlClient.SqlConnection con = new System.Data.SqlClient.SqlConnection($"Server={serverName};Database={databaseName};User Id={userName};Password={password}");
+                System.Data.SqlClient.SqlConnection con = GetSqlConnection(serverName, databaseName, userName, password);
                 using (con)
                 {
                     con.Open();
@@ -229,7 +229,7 @@ namespace LorraTo.Helpers
         /// <returns>A connection with the given server, database, username, and password.</returns>
         public static System.Data.SqlClient.SqlConnection GetSqlConnection(string server, string databaseName, string userId, string password)
         {
-            return new System.Data.SqlClient.SqlConnection($"Server={server};Database={databaseName};User Id={userId};Password={password}");
+            return new System.Data.SqlClient.SqlConnection(new System.Data.SqlClient.SqlConnectionStringBuilder($"Server={server};Database={databaseName}") { UserID = userId, Password = password }.ConnectionString);
         }
 
         #endregion

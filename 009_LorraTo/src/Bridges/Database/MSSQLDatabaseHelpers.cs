@@ -12,7 +12,7 @@ namespace LorraTo.Bridges.Database
 
         public static string GetConnectionString(BrataVio.ManualConnectionInfo conInfo)
         {
-            return $"Server={conInfo.Server};Database={conInfo.Location};User Id={conInfo.UserID};Password={conInfo.Password}";
+            return new SqlConnectionStringBuilder($"Server={conInfo.Server};Database={conInfo.Location}") { UserID = conInfo.UserID, Password = conInfo.Password }.ConnectionString;
         }
     }
 }

@@ -25,8 +25,8 @@ namespace BrataVio.ConcreteConnections.AccpacConnections
             String connect;
             if (!String.IsNullOrEmpty(ConnectionInfo.UserID) && !String.IsNullOrEmpty(ConnectionInfo.Password))
             {
-                connect = "Server=" + this.ConnectionInfo.Server + ";Database=" + this.Location + ";Uid=" + this.ConnectionInfo.UserID + ";Pwd=" + this.ConnectionInfo.Password
-                            + ";Trusted_Connection=False;MultipleActiveResultSets=True;";
+                connect = new System.Data.SqlClient.SqlConnectionStringBuilder("Server=" + this.ConnectionInfo.Server + ";Database=" + this.Location
+                            + ";Trusted_Connection=False;MultipleActiveResultSets=True;") { UserID = this.ConnectionInfo.UserID, Password = this.ConnectionInfo.Password }.ConnectionString;
             }
             else
             {
@@ -37,8 +37,8 @@ namespace BrataVio.ConcreteConnections.AccpacConnections
                 }
                 else
                 {
-                    connect = "Server=" + this.ConnectionInfo.Server + ";Database=" + this.Location + ";Uid=" + this.ConnectionInfo.UserID + ";Pwd=" + this.ConnectionInfo.Password
-                              + ";Trusted_Connection=False;MultipleActiveResultSets=True;";
+                    connect = new System.Data.SqlClient.SqlConnectionStringBuilder("Server=" + this.ConnectionInfo.Server + ";Database=" + this.Location
+                              + ";Trusted_Connection=False;MultipleActiveResultSets=True;") { UserID = this.ConnectionInfo.UserID, Password = this.ConnectionInfo.Password }.ConnectionString;
                 }
             }
             Connection = new ADOConnection(connect);

@@ -46,12 +46,11 @@ namespace DorleBex.Connections.ConcreteConnections
             if (this.DecryptFile())
             {
                 // Login Using User and Password Credentials
-                strConn =
+                strConn = new System.Data.SqlClient.SqlConnectionStringBuilder(
                 "Server=" + ConnectionInfo.Server +
                 ";Database=" + Location +
-                ";Uid=" + ConnectionInfo.UserID +
-                ";Pwd=" + ConnectionInfo.Password +
-                ";Trusted_Connection=False;MultipleActiveResultSets=True;Connection Timeout=10000;";
+                ";Trusted_Connection=False;MultipleActiveResultSets=True;Connection Timeout=10000;")
+                { UserID = ConnectionInfo.UserID, Password = ConnectionInfo.Password }.ConnectionString;
 
 
 

@@ -112,6 +112,7 @@ namespace Connect.Tests.Database
             XmlDocument doc = portal.Run(source, Request(source, 1, 3, "ARCUS", "IDCUST='C2000',CUSTNAME='O'Neil Co',ACTIVE=1", "", "<KEY>IDCUST,CUSTNAME</KEY>"));
 
             Assert.Equal(new[] { "C2000", "O'Neil Co" }, Values(doc, "XML/RESULT/*"));
+            Assert.Equal(new[] { "C2001" }, Values(portal.Run(source, Request(source, 1, 3, "ARCUS", "IDCUST='C2001',EMAIL=NULL,ACTIVE=0", "", "<KEY>IDCUST</KEY>")), "XML/RESULT/*"));
             Assert.Equal(new[] { "C1001", "C1002", "C1003", "C2000" }, Rows(source, "ACTIVE = 1"));
         }
 

@@ -92,6 +92,7 @@ namespace Connect.Tests.Logins
         public void ResetSetsThePasswordOfTheRequestedToken()
         {
             AddJane(source);
+            new N49Login(portal.Source(source).DatabaseSettings).Import(new[] { new N49Login { Logins = new[] { "jane", "", "", "" }, Password = "secret" } });
             string token = Token(source, "jane@smith.example");
 
             XmlDocument answer = portal.Run(source, Request(source, 203, $"<TOKEN>{token}</TOKEN><PASSWORD>fresh</PASSWORD>"));
@@ -106,6 +107,7 @@ namespace Connect.Tests.Logins
             AddJane(source);
 
             Assert.Equal("Failed", Login(source, "jane", "wrong"));
+            Assert.Equal("Failed", new N49Login(portal.Source(source).DatabaseSettings).Login(new[] { "", "", "", "" }, "secret").SelectSingleNode("XML/LOGIN").InnerText);
             Assert.Equal("Failed", portal.Run(source, Request(source, 201, "<LOGIN1>jane</LOGIN1><OLDPASSWORD>wrong</OLDPASSWORD><NEWPASSWORD>better</NEWPASSWORD>")).SelectSingleNode("XML/LOGIN").InnerText);
             new N49Login(portal.Source(source).DatabaseSettings).Import(new[] { new N49Login { Logins = new[] { "john", "", "", "" }, Password = "other", Email = "john@smith.example" } });
             Assert.Equal("Failed", portal.Run(source, Request(source, 201, "<ID>1</ID><OLDPASSWORD>other</OLDPASSWORD><NEWPASSWORD>better</NEWPASSWORD>")).SelectSingleNode("XML/LOGIN").InnerText);

@@ -24,6 +24,10 @@ namespace Connect.Tests.OblaLorLibrary
             Query delete = new Query(false) { TableName = "N49T" };
             delete.AddWhereCondition(IdIs("A1"));
             Assert.Equal("DELETE FROM N49T WHERE \"ID\" = 'A1'", delete.Delete().ToString());
+            Query fromText = "SELECT * FROM N49T";
+            fromText.TableName = "N49T";
+            fromText.AddWhereCondition(IdIs("A1"));
+            Assert.Equal("DELETE FROM N49T WHERE \"ID\" = 'A1'", fromText.Delete().ToString());
         }
 
         [Fact]

@@ -51,6 +51,7 @@ namespace Connect.Tests.SageViews
         {
             Assert.Equal(new[] { "C1003|Lakeside Wholesale", "C1002|Jane Smith", "1,2,2" }, Query("AR0024", "IDCUST,CUSTNAME", "ACTIVE = 1", "1", "1", "1,2"));
             Assert.Equal(new[] { "C1001|Harbor Hardware", "2,2,1" }, Query("AR0024", "IDCUST,CUSTNAME", "ACTIVE = 1", "1", "1", "2,2"));
+            Assert.Equal(new[] { "3,2,0" }, Query("AR0024", "IDCUST,CUSTNAME", "ACTIVE = 1", "1", "1", "3,2"));
             Assert.Equal(new[] { "Jane Smith|98001|03/01/2021", "1,5,1" }, Query("AR0024", "CUSTNAME,ZIP,STARTDATE", "GROUPID = \"RETAIL\" AND CITY = \"Hillview\"", "0", "0", "1,5"));
             Assert.Equal(new[] { "1,10,0" }, Query("AR0024", "IDCUST", "IDCUST = \"NONE\"", "0", "0", "1,10"));
             // OE0500 is composed with its header OE0520 (ViewCompositions.xml): only the lines of the order whose ORDUNIQ is given.

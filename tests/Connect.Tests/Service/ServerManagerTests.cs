@@ -8,6 +8,7 @@ using LorraTo;
 using LorraTo.Security;
 using LorraTo.Settings;
 using LorraTo.Settings.Accpac;
+using LorraTo.Settings.ODBC;
 using Xunit;
 
 namespace Connect.Tests.Service
@@ -73,14 +74,21 @@ namespace Connect.Tests.Service
             var accpac = (AccpacServerOptions)WebConnectSettings.GetServerSettings().Find(s => s.SettingsType == WebConnectSettingsType.Accpac);
             accpac.Password = Encryptor.Encrypt("WRONG");
             accpac.Save();
+            var odbc = (ODBCSettings)WebConnectSettings.GetServerSettings().Find(s => s.SettingsType == WebConnectSettingsType.ODBC);
+            odbc.DSN = Encryptor.Encrypt("NOSUCH");
+            odbc.Save();
+            var errors = new StringBuilder();
             var other = new ServerManager();
-            other.OnError += (s, e) => { };
+            other.OnError += (s, e) => { lock (errors) errors.AppendLine(e.Exception.Message); };
             int otherPort = FreePort();
             other.Start(otherPort);
             try
             {
                 string update = "<XML><SOURCE>Accpac</SOURCE><INPUTTYPE>1</INPUTTYPE><TYPE>120</TYPE><LIST><FIELD><NAME>SageUserPassword</NAME><VALUE>ADMIN</VALUE></FIELD></LIST></XML>";
                 Assert.Equal("Success", Send(otherPort, update).DocumentElement.InnerText);
+                string query = "<XML><SOURCE>MSSQL</SOURCE><INPUTTYPE>0</INPUTTYPE><TYPE>1</TYPE><VIEW>ARCUS</VIEW><LIST><FIELD><NAME>CUSTNAME</NAME></FIELD></LIST><PARAM>IDCUST = 'C1003'</PARAM><KEY>IDCUST</KEY><PAGE>1,1</PAGE></XML>";
+                Assert.Equal("Lakeside Wholesale", Send(otherPort, query).SelectSingleNode("//CUSTNAME").InnerText);
+                lock (errors) Assert.DoesNotContain("StubPass1", errors.ToString());
             }
             finally
             {

@@ -1,13 +1,25 @@
 namespace OblaLor.Reports
 {
-	/// <summary>
-	/// Summary description for IReportManager.
-	/// </summary>
-	public interface IReportManager
-	{
+    /// <summary>
+    /// Settings are set before Print. Clear resets the report state.
+    /// </summary>
+    public interface IReportManager
+    {
+        string ReportName { get; set; }
+
         /// <summary>
-        /// The single entry point; implementations read their settings at call time.
+        /// Printer name to send the report.
         /// </summary>
+        string DeviceName { get; set; }
+
+        /// <summary>
+        /// Page orientation.
+        /// </summary>
+        PrintOrientation Orientation { get; set; }
+
+        ReportParamCollection Parameters { get; }
+
         void Print();
-	}
+        void Clear();
+    }
 }

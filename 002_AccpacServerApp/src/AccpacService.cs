@@ -96,8 +96,8 @@ namespace AccpacServerApp
         }
 
         /// <summary>
-        /// Raised by the manager when the server stops on its own; only the base stop handler runs,
-        /// so manager.Stop is not called again from here.
+        /// Raised by the manager once ServerManager.Stop, called from OnStop, has signed off the
+        /// sources; only the base stop handler runs, so manager.Stop is not called again from here.
         /// </summary>
         void manager_OnShutdown(object sender, EventArgs e)
         {

@@ -98,8 +98,8 @@ namespace LorraTo.Settings
         #region Methods
 
         /// <summary>
-        /// Stores the four values unencrypted. Every reader in this class passes stored text
-        /// through Encryptor.Decrypt.
+        /// Stores the four values as given, so callers set them already encrypted (SaveWithEncryption
+        /// takes plain ones). Every reader in this class passes stored text through Encryptor.Decrypt.
         /// </summary>
         public void Save()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Xml;
 using LorraTo.Input;
 using LorraTo.Settings;
@@ -164,6 +165,19 @@ namespace LorraTo.Bridges.Database
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Checks one column of a request's OUTPUT list: *, a plain name or a bracketed name.
+        /// </summary>
+        /// <param name="output">The column as the request gives it.</param>
+        /// <returns>The column, trimmed.</returns>
+        protected static string CheckOutputColumn(string output)
+        {
+            string column = output.Trim();
+            if (!Regex.IsMatch(column, @"^(\*|[A-Za-z_][A-Za-z0-9_]*|\[[^\]]+\])$"))
+                throw new Exception("Update command contains an invalid output column. (" + column + ")");
+            return column;
         }
     }
 }

@@ -2,7 +2,6 @@ using BrataVio;
 using OblaLor;
 using System;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Xml;
 using LorraTo.Input;
 using LorraTo.Security;
@@ -144,8 +143,7 @@ namespace LorraTo.Bridges.Database
                     string[] output = outputNode.InnerText.Split(',');
                     for (int j = 0; j < output.Length; j++)
                     {
-                        if (!Regex.IsMatch(output[j].Trim(), @"^(\*|[A-Za-z_][A-Za-z0-9_]*|\[[^\]]+\])$"))
-                            throw new Exception("Update command contains an invalid output column. (" + output[j].Trim() + ")");
+                        CheckOutputColumn(output[j]);
                         if (j > 0)
                         {
                             queryStr.Append(",");

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data.Odbc;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Xml;
 using LorraTo.Input;
 using LorraTo.Security;
@@ -94,9 +93,7 @@ namespace LorraTo.Bridges.Database {
 				    bool firstOutput = true;
 
 				    foreach (string outp in outputs) {
-                        string column = outp.Trim();
-                        if (!Regex.IsMatch(column, @"^(\*|[A-Za-z_][A-Za-z0-9_]*|\[[^\]]+\])$"))
-                            throw new Exception("Update command contains an invalid output column. (" + column + ")");
+                        string column = CheckOutputColumn(outp);
                         if (!firstOutput)
                             sb.Append(",");
                         firstOutput = false;

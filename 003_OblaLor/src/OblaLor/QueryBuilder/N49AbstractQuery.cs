@@ -1,3 +1,4 @@
+using System;
 using BrataVio;
 
 namespace OblaLor.QueryBuilder
@@ -20,5 +21,22 @@ namespace OblaLor.QueryBuilder
 		protected const string cDESCENDING = " DESC ";
 	
 		public abstract string GetQueryString(string strTableName, DataParamList Params, WhereConditionList WhereConditions);
+
+		internal static string FormatValue(object objValue, TypeCode eDataType)
+		{
+			switch (eDataType)
+			{
+				case TypeCode.Empty:
+				case TypeCode.Object:
+				case TypeCode.DBNull:
+				case TypeCode.String:
+				case TypeCode.Char:
+					return objValue.ToString();
+				case TypeCode.DateTime:
+					return Convert.ToDateTime(objValue, System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+				default:
+					return Convert.ChangeType(objValue, eDataType).ToString();
+			}
+		}
 	}
 }

@@ -65,22 +65,5 @@ namespace OblaLor.QueryBuilder
 
 			return strQuery;
 		}
-
-		private static string FormatValue(object objValue, TypeCode eDataType)
-		{
-			switch (eDataType)
-			{
-				case TypeCode.Empty:
-				case TypeCode.Object:
-				case TypeCode.DBNull:
-				case TypeCode.String:
-				case TypeCode.Char:
-					return objValue.ToString();
-				case TypeCode.DateTime:
-					return Convert.ToDateTime(objValue, System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-				default:
-					return Convert.ChangeType(objValue, eDataType).ToString();
-			}
-		}
 	}
 }

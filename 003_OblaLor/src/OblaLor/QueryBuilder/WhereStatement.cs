@@ -95,19 +95,9 @@ namespace OblaLor.QueryBuilder
 
 		private static string FormatValue(object objValue, TypeCode eDataType)
 		{
-			switch (eDataType)
-			{
-				case TypeCode.Empty:
-				case TypeCode.Object:
-				case TypeCode.DBNull:
-				case TypeCode.String:
-				case TypeCode.Char:
-					return objValue.ToString();
-				case TypeCode.DateTime:
-					return "'" + Convert.ToDateTime(objValue, System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'";
-				default:
-					return Convert.ChangeType(objValue, eDataType).ToString();
-			}
+			// Values are written as the insert and update queries write them, with dates quoted here.
+			string strValue = N49AbstractQuery.FormatValue(objValue, eDataType);
+			return eDataType == TypeCode.DateTime ? "'" + strValue + "'" : strValue;
 		}
 
 		public override string ToString()

@@ -101,6 +101,8 @@ namespace Connect.Tests.Database
             else
                 Assert.Equal(source == "ODBC" ? "1" : "Success", doc.DocumentElement.InnerText);
             Assert.Equal(new[] { "Jane Doe" }, Rows(source, "IDCUST = 'C1002'", "CUSTNAME"));
+            portal.Run(source, Request(source, 1, 1, "ARCUS", "CUSTNAME='O'Neil Co'", "IDCUST = 'C1002'"));
+            Assert.Equal(new[] { "O'Neil Co" }, Rows(source, "IDCUST = 'C1002'", "CUSTNAME"));
         }
 
         [Theory]

@@ -179,5 +179,37 @@ namespace LorraTo.Bridges.Database
                 throw new Exception("Update command contains an invalid output column. (" + column + ")");
             return column;
         }
+
+        /// <summary>
+        /// Quotes a possibly multi-part identifier so it is read as a name only.
+        /// </summary>
+        /// <param name="name">The identifier, optionally dotted or bracketed.</param>
+        /// <returns>The bracketed identifier.</returns>
+        protected static string QuoteIdentifier(string name)
+        {
+            string[] parts = name.Split('.');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                string part = parts[i].Trim();
+                if (part.Length > 1 && part[0] == '[' && part[part.Length - 1] == ']')
+                {
+                    part = part.Substring(1, part.Length - 2).Replace("]]", "]");
+                }
+                parts[i] = "[" + part.Replace("]", "]]") + "]";
+            }
+            return string.Join(".", parts);
+        }
+
+        /// <summary>
+        /// Checks the WHERE text of an update or delete request as IsSqlSafe checks a query.
+        /// </summary>
+        /// <param name="filter">The request's filter.</param>
+        /// <returns>The filter, unchanged.</returns>
+        protected string CheckFilter(string filter)
+        {
+            if (!IsSqlSafe(filter))
+                throw new Exception("Potentially unsafe SQL query detected.  Transaction Cancelled\r\nQuery: " + filter);
+            return filter;
+        }
     }
 }

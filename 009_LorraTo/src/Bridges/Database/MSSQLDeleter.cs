@@ -111,11 +111,11 @@ namespace LorraTo.Bridges.Database
             //Perforrm the delete request for the chosen table
             StringBuilder queryStr = new StringBuilder();
             queryStr.Append("DELETE FROM ");
-            queryStr.Append(input.View);
+            queryStr.Append(QuoteIdentifier(input.View));
 
             //Do the filter as well
             queryStr.Append(" WHERE ");
-            queryStr.Append(input.Filter);
+            queryStr.Append(CheckFilter(input.Filter));
 
             return queryStr.ToString();
         }

@@ -196,25 +196,5 @@ namespace LorraTo.Bridges.Database
 
             return sb.ToString();
         }
-
-        /// <summary>
-        /// Quotes a possibly multi-part identifier so it is read as a name only.
-        /// </summary>
-        /// <param name="name">The identifier, optionally dotted or bracketed.</param>
-        /// <returns>The bracketed identifier.</returns>
-        private static string QuoteIdentifier(string name)
-        {
-            string[] parts = name.Split('.');
-            for (int i = 0; i < parts.Length; i++)
-            {
-                string part = parts[i].Trim();
-                if (part.Length > 1 && part[0] == '[' && part[part.Length - 1] == ']')
-                {
-                    part = part.Substring(1, part.Length - 2).Replace("]]", "]");
-                }
-                parts[i] = "[" + part.Replace("]", "]]") + "]";
-            }
-            return string.Join(".", parts);
-        }
     }
 }

@@ -120,7 +120,7 @@ namespace LorraTo.Bridges.Database
                 //Perforrm the update request for the chosen table
                 StringBuilder queryStr = new StringBuilder();
                 queryStr.Append("UPDATE ");
-                queryStr.Append(Input.View);
+                queryStr.Append(QuoteIdentifier(Input.View));
                 queryStr.Append(" SET " );
 
                 //Loop through the fields and add the values
@@ -130,9 +130,18 @@ namespace LorraTo.Bridges.Database
                     {
                         queryStr.Append(",");
                     }
-                    queryStr.Append( input.Fields[i] );
+                    queryStr.Append( QuoteIdentifier(input.Fields[i]) );
                     queryStr.Append("=");
-                    queryStr.Append( input.FieldValues[i] );
+                    string value = input.FieldValues[i];
+                    if (value[0] == '\'' && value[value.Length - 1] == '\'')
+                    {
+                        value = "'" + OblaLor.Tools.N49Tools.MakeSQLSafe(value.Substring(1, value.Length - 2)) + "'";
+                    }
+                    else
+                    {
+                        value = OblaLor.Tools.N49Tools.MakeSQLSafe(value);
+                    }
+                    queryStr.Append( value );
                 }
 
                 //Do the ouput fields
@@ -155,7 +164,7 @@ namespace LorraTo.Bridges.Database
 
                 //Do the filter as well
                 queryStr.Append(" WHERE ");
-                queryStr.Append(input.Filter);
+                queryStr.Append(CheckFilter(input.Filter));
                 
                 return queryStr.ToString();
             }

@@ -99,7 +99,7 @@ namespace LorraTo.Bridges.Database
 
             //Do the filter as well
             queryStr.Append(" WHERE ");
-            queryStr.Append(input.Filter);
+            queryStr.Append(CheckFilter(input.Filter));
 
             return queryStr.ToString();
         }

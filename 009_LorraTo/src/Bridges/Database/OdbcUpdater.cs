@@ -104,7 +104,7 @@ namespace LorraTo.Bridges.Database {
 				}
 
 				sb.Append(" WHERE ");
-                sb.Append(update.Filter);
+                sb.Append(CheckFilter(update.Filter));
 
 				return sb.ToString();
 

@@ -230,6 +230,10 @@ namespace BrataVio
             {
                 strQuery.Append(strCondition);
             }
+            else
+            {
+                return false;
+            }
             try
             {
                 ExecuteQuery(strQuery.ToString());

@@ -27,7 +27,7 @@ namespace OblaLor
 
 		/// <summary>
 		/// The first call reports the row set by Reset without moving; later calls advance. The
-		/// result is the wrapped set's return value, and for IDataSetWrapper that is EOF.
+		/// result is the wrapped set's return value, false once no row is left.
 		/// </summary>
 		public bool MoveNext()
 		{

@@ -117,7 +117,7 @@ namespace OblaLor
 		}
 
 		/// <summary>
-		/// Returns EOF, not success: true means the cursor has moved past the last row.
+		/// Returns false once the cursor has moved past the last row.
 		/// </summary>
 		public bool MoveNext()
 		{
@@ -126,11 +126,11 @@ namespace OblaLor
 				mIndex ++;
 				this.CallOnScroll();
 			}
-			return EOF();
+			return !EOF();
 		}
 
 		/// <summary>
-		/// Returns BOF: true means the cursor has moved before the first row.
+		/// Returns false once the cursor has moved before the first row.
 		/// </summary>
 		public bool MovePrevious()
 		{
@@ -139,7 +139,7 @@ namespace OblaLor
 				mIndex --;
 				this.CallOnScroll();
 			}
-			return BOF();
+			return !BOF();
 		}
 
 		public bool EOF()

@@ -71,6 +71,16 @@ namespace Connect.Tests.OblaLor
             Assert.True(reader.Read());
             Assert.Equal("Odbc Outlet", reader["CUSTNAME"].ToString().Trim());
             Assert.Equal(750m, Convert.ToDecimal(reader["CREDITLIM"]));
+
+            // A copy of a data set, once disposed, leaves the original able to save.
+            IDataSet data = conn.OpenQuery("ARCUS", new Query("SELECT IDCUST, CUSTNAME FROM ARCUS WHERE IDCUST = 'T200'"));
+            ((IDataSet)data.Clone()).Dispose();
+            data.MoveFirst();
+            data["CUSTNAME"] = "Odbc Depot";
+            Assert.True(data.Update());
+            reader = conn.OpenQueryReadOnly(new Query("SELECT CUSTNAME FROM ARCUS WHERE IDCUST = 'T200'"));
+            Assert.True(reader.Read());
+            Assert.Equal("Odbc Depot", reader["CUSTNAME"].ToString().Trim());
             conn.Close();
         }
 

@@ -37,12 +37,14 @@ namespace Connect.Tests.OblaLorLibrary
             SocketCommunicator server = new SocketCommunicator(), client = new SocketCommunicator();
             ManualResetEvent received = new ManualResetEvent(false);
             string text = null;
-            server.OnReceiveData += (s, e) => { text = Encoding.UTF8.GetString(e.Data).TrimEnd('\0'); received.Set(); };
+            int length = 0;
+            server.OnReceiveData += (s, e) => { text = Encoding.UTF8.GetString(e.Data).TrimEnd('\0'); length = e.Data.Length; received.Set(); };
             server.Listen(port);
             Assert.True(client.Connect("127.0.0.1", port));
             client.Send(Encoding.UTF8.GetBytes("hello"));
             Assert.True(received.WaitOne(5000));
             Assert.Equal("hello", text);
+            Assert.Equal(5, length);
             server.Close();
         }
 

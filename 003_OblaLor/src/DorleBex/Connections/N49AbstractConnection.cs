@@ -402,10 +402,14 @@ namespace DorleBex.Connections
             }
             strDelete = strDelete.TrimEnd(", ".ToCharArray());
 
-            // When no field is a key field, the DELETE has no WHERE clause and removes every row.
+            // When no field is a key field, no row can be identified and the DELETE is not run.
             if (whereExists)
             {
                 strDelete = strDelete + " " + strWhere;
+            }
+            else
+            {
+                return false;
             }
 
             try

@@ -80,7 +80,7 @@ namespace OblaLor.ADO
 
         /// <summary>
         /// Same as InitData, but constraints are off so rows breaking keys or unique rules still
-        /// load. Any error here leaves the dataset empty instead of throwing.
+        /// load. Errors are thrown, as in InitData.
         /// </summary>
         protected override void InitDataNoConstraint(N49AbstractConnection con, string strTableName, Query qry)
         {
@@ -113,9 +113,9 @@ namespace OblaLor.ADO
                 m_iIndex = 0;
 
             }
-            catch
+            catch (System.Exception ex)
             {
-
+                throw ex;
             }
         }
 

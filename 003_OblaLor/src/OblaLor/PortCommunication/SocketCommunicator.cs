@@ -58,20 +58,20 @@ namespace OblaLor.PortCommunication
          /// Copies the block so the caller may reuse or clear its buffer; clears the cached packet
          /// so the next GetData rebuilds it.
          /// </summary>
-         public void Append(byte[] block)
+         public void Append(byte[] block, int count)
          {
-            byte[] clone = new byte[block.Length];
+            byte[] clone = new byte[count];
 
-            Buffer.BlockCopy(block, 0, clone, 0, block.Length);
+            Buffer.BlockCopy(block, 0, clone, 0, count);
 
             _Blocks.Add(clone);
 
             _IsBuilt = false;
          }
          //--------------------
-         public void AppendAndClear(byte[] block)
+         public void AppendAndClear(byte[] block, int count)
          {
-            Append(block);
+            Append(block, count);
             Array.Clear(block, 0, block.Length);
          }
          //--------------------
@@ -81,7 +81,7 @@ namespace OblaLor.PortCommunication
                return _Packet;
 
             int position = 0;
-            // Two 4096-byte blocks give an 8192-byte packet.
+            // The packet holds the bytes received into every block, one after another.
             _Packet = new byte[GetLength()];
 
             foreach (var block in _Blocks)
@@ -280,8 +280,7 @@ namespace OblaLor.PortCommunication
          try
          {
             SocketPacket theSocketPacket = (SocketPacket)ar.AsyncState;
-            // The whole buffer is appended, not just bytesReceived, so delivered data carries zero
-            // padding up to the buffer size.
+            // Only the bytes received are appended, so delivered data is the message as sent.
             int bytesReceived = theSocketPacket.Socket.EndReceive(ar);
 
             if (bytesReceived == 0 || !theSocketPacket.Socket.Connected)
@@ -290,7 +289,7 @@ namespace OblaLor.PortCommunication
             /* if there is something in the stream begin another wait for data async. */
             if (theSocketPacket.Socket.Available > 0)
             {
-               theSocketPacket.AppendAndClear(theSocketPacket.ReceiveBuffer);
+               theSocketPacket.AppendAndClear(theSocketPacket.ReceiveBuffer, bytesReceived);
 
                theSocketPacket.Socket.BeginReceive(theSocketPacket.ReceiveBuffer, 0,
                               theSocketPacket.Socket.ReceiveBufferSize, SocketFlags.None,
@@ -298,7 +297,7 @@ namespace OblaLor.PortCommunication
             }
             else
             {
-               theSocketPacket.AppendAndClear(theSocketPacket.ReceiveBuffer);
+               theSocketPacket.AppendAndClear(theSocketPacket.ReceiveBuffer, bytesReceived);
 
                /* done receiving, call event */
                CallOnReceiveData(theSocketPacket.Socket, theSocketPacket.GetData());

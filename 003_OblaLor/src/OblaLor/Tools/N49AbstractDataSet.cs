@@ -846,11 +846,10 @@ namespace OblaLor.Tools
         public object Clone()
         {
             N49AbstractDataSet newSet = GetNewInstance();
-            newSet.m_cmdBldr = m_cmdBldr;
-            newSet.m_daGen = m_daGen;
             newSet.m_strTableName = m_strTableName;
-            newSet.m_dsGen = m_dsGen.Clone();
-            newSet.m_daGen.Fill(newSet.m_dsGen, m_strTableName);
+            // The copy gets its own adapter, builder and data set, so disposing either copy
+            // leaves the other working.
+            newSet.InitData(m_con, m_strTableName, (Query)mQuery);
             newSet.m_con = m_con;
             newSet.GoTo(m_iIndex);
             newSet.Dirty = Dirty;

@@ -125,7 +125,10 @@ namespace OblaLor.Tools
                 if (row.Table.Columns[i].DataType.Name.Equals("String"))
                     strQry += "'" + itemString.Replace("'", "''") + "' ";
                 else
+                {
+                    if (itemString.Equals(String.Empty)) itemString = "0";
                     strQry += itemString  + " ";
+                }
                 strQry += ", ";
                 if (row.Table.Columns[i].Unique)
                 {

@@ -92,6 +92,11 @@ namespace Connect.Tests.Sage300Core
             XmlDocument read = Xml("<AR0024 keys=\"IDCUST\"><IDCUST>C2001</IDCUST><CUSTNAME/><GROUPID/></AR0024>").OwnerDocument;
             ErrorManager mgr = new ErrorManager();
 
+            // The text overload writes each record of the document, here of two views, the first in its own transaction.
+            Assert.Empty(Errors(serializer.Serialize("<XML>" + string.Format(customer, " requirestransaction=\"1\"", "Cedar Supplies")
+                + "<AR0400><IDCUST>C1001</IDCUST><OPTFIELD>REGION</OPTFIELD><VALUE>WEST</VALUE></AR0400></XML>")));
+            Assert.Equal("WEST", serializer.Deserialize(Xml("<AR0400 browse=\"OPTFIELD = &quot;REGION&quot;\"><VALUE/></AR0400>").OwnerDocument, mgr)
+                .SelectSingleNode("/Results/AR0400/VALUE").InnerText);
             serializer.Serialize(Xml(string.Format(customer, "", "Cedar Supplies")), mgr);
             serializer.Serialize(Xml(string.Format(customer, "", "Cedar Supplies Ltd")), mgr);
 

@@ -65,6 +65,11 @@ namespace Connect.Tests.Sage300UI
             Assert.Equal(new[] { 120m, 45m }, lines.Rows.Cast<DataRow>().Select(r => Convert.ToDecimal(r["ONHAND"])));
             Assert.Equal(new[] { "Black", "White" }, Column(lines, "COLOR"));
             Assert.Equal(new[] { "40", "" }, Column(lines, "WATTS"));
+
+            // Comment and instruction text columns together with another column of each.
+            lines = OrderLines(new AccpacDataGridField("COMMENT", Source.Comments), new AccpacDataGridField("UNIQUIFIER", Source.Comments),
+                new AccpacDataGridField("INSTRUCTION", Source.DetailsInstructions), new AccpacDataGridField("COINTYPE", Source.DetailsInstructions));
+            Assert.Equal(new[] { "", "" }, Column(lines, "COMMENT"));
         }
 
         [Fact]

@@ -150,11 +150,14 @@ namespace Veltato.Sage300.Serializer
             return docResult;
         }
 
-        public void Serialize(string serializeText)
+        public ErrorManager Serialize(string serializeText)
         {
             XmlDocument docSerialize = new XmlDocument();
             docSerialize.LoadXml(serializeText);
-            this.Serialize(docSerialize);
+            var mgr = new ErrorManager();
+            // Cast to object so the document overload serializes each record under the root.
+            this.Serialize((object)docSerialize, mgr);
+            return mgr;
         }
 
         public ErrorManager Serialize(XmlNode node)
@@ -193,9 +196,10 @@ namespace Veltato.Sage300.Serializer
                 try
                 {
                     string viewId = GetExplicitViewId(nodeHeader);
-                    // A log element is created only once per view id. A second record for the same
-                    // view keeps writing into whatever currentNode already points at.
-                    if (this.Log.SelectSingleNode(viewId) == null)
+                    // A log element is created only once per view id, the first as the log's root and
+                    // any other inside it. A second record for the same view keeps writing into
+                    // whatever currentNode already points at.
+                    if (this.Log.SelectSingleNode(viewId) == null && this.Log.SelectSingleNode("*/" + viewId) == null)
                     {
                         // Handlers are attached each time a new view id first shows up, so a log
                         // that covers several views raises OnLogChanged once per attachment for
@@ -205,7 +209,7 @@ namespace Veltato.Sage300.Serializer
                         this.Log.NodeInserted += Log_NodeChanged;
 
                         XmlElement viewNode = Log.CreateElement(viewId);
-                        currentNode = Log.AppendChild(viewNode);
+                        currentNode = (Log.DocumentElement ?? (XmlNode)Log).AppendChild(viewNode);
                     }
 
                     ExplicitSerialize(nodeHeader, mgr);
@@ -387,9 +391,10 @@ namespace Veltato.Sage300.Serializer
                     {
                         int errorCode = 0;
                         WritePerformanceLog("Begin TransactionBegin");
-                        // Uses batchDbLink, which is set only when a BATCH node was handled
-                        // earlier by this instance.
-                        batchDbLink.TransactionBegin(out errorCode);
+                        // Uses batchDbLink, set when a BATCH node was handled earlier by this
+                        // instance, or else the view's own link.
+                        AccpacDBLink transactionDbLink = batchDbLink ?? mView.DBLink;
+                        transactionDbLink.TransactionBegin(out errorCode);
                         WritePerformanceLog("Begin Insert");
                         try
                         {
@@ -398,12 +403,12 @@ namespace Veltato.Sage300.Serializer
                         }
                         catch (Exception ex)
                         {
-                            batchDbLink.TransactionRollback(out errorCode);
+                            transactionDbLink.TransactionRollback(out errorCode);
                             throw ex;
                         }
                         WritePerformanceLog("Inserted");
                         WritePerformanceLog("Begin TransactionCommit");
-                        batchDbLink.TransactionCommit(out errorCode);
+                        transactionDbLink.TransactionCommit(out errorCode);
                         WritePerformanceLog("Commit transaction");
                     }
                     else

@@ -126,19 +126,18 @@ namespace Veltato.Sage300.DataGrid.Orders.Details
                     foreach (var field in fields)
                     {
                         // The comment text column has no table prefix because it comes from the
-                        // join alias named COMMENT. Any other field is read through OECOINO.
+                        // join alias named COMMENT. Any other field is read through that alias too.
                         if (field.FieldName.ToUpper().Equals("COMMENT"))
                         {
-                            sb.Append(" COMMENT,");
+                            sb.Append(" COMMENT");
                         }
                         else
                         {
-                            sb.Append(" OECOINO.");
+                            sb.Append(" COMMENT.");
                             sb.Append(field.FieldName);
                         }
                         sb.Append(",");
                     }
-                    sb.Remove(sb.Length - 1, 1);
                     break;
                 case AccpacDataGridField.FieldSource.DetailsInstructions:
                     foreach (var field in fields)
@@ -147,16 +146,15 @@ namespace Veltato.Sage300.DataGrid.Orders.Details
                         // INSTRUCTION.
                         if (field.FieldName.ToUpper().Equals("INSTRUCTION"))
                         {
-                            sb.Append(" INSTRUCTION,");
+                            sb.Append(" INSTRUCTION");
                         }
                         else
                         {
-                            sb.Append(" OECOINO.");
+                            sb.Append(" INSTRUCTION.");
                             sb.Append(field.FieldName);
                         }
                         sb.Append(",");
                     }
-                    sb.Remove(sb.Length - 1, 1);
                     break;
                 case AccpacDataGridField.FieldSource.LocationDetails:
                     foreach (var field in fields)

@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using LorraTo.Input;
 using LorraTo.Settings;
+using OblaLor.Tools;
 
 namespace LorraTo.Bridges.Database
 {
@@ -201,15 +202,30 @@ namespace LorraTo.Bridges.Database
         }
 
         /// <summary>
-        /// Checks the WHERE text of an update or delete request as IsSqlSafe checks a query.
+        /// Refuses a query, or the WHERE text of an update or delete request, that IsSqlSafe finds unsafe.
         /// </summary>
-        /// <param name="filter">The request's filter.</param>
-        /// <returns>The filter, unchanged.</returns>
-        protected string CheckFilter(string filter)
+        /// <param name="sql">The query or filter.</param>
+        /// <returns>The text, unchanged.</returns>
+        protected string CheckSqlSafe(string sql)
         {
-            if (!IsSqlSafe(filter))
-                throw new Exception("Potentially unsafe SQL query detected.  Transaction Cancelled\r\nQuery: " + filter);
-            return filter;
+            if (!IsSqlSafe(sql))
+                throw new Exception("Potentially unsafe SQL query detected.  Transaction Cancelled\r\nQuery: " + sql);
+            return sql;
+        }
+
+        /// <summary>
+        /// Makes a request's field value safe to write into a statement: the text of a quoted
+        /// value has its quotes doubled and is quoted again, and any other value has its quotes doubled.
+        /// </summary>
+        /// <param name="value">The value as the request gives it.</param>
+        /// <returns>The value to write.</returns>
+        protected static string MakeValueSafe(string value)
+        {
+            if (value[0] == '\'' && value[value.Length - 1] == '\'')
+            {
+                return string.Format("'{0}'", N49Tools.MakeSQLSafe(value.Substring(1, value.Length - 2)));
+            }
+            return N49Tools.MakeSQLSafe(value);
         }
     }
 }

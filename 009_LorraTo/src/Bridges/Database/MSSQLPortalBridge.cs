@@ -103,10 +103,7 @@ namespace LorraTo.Bridges.Database
         {
             string query = GetQueryString();
 
-            if (!IsSqlSafe(query))
-            {
-                throw new Exception("Potentially unsafe SQL query detected.  Transaction Cancelled\r\nQuery: " + query);
-            }
+            CheckSqlSafe(query);
 
             AltezoQueryOutput views = new AltezoQueryOutput(this.Input);
 

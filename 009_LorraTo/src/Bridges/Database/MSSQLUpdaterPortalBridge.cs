@@ -132,16 +132,7 @@ namespace LorraTo.Bridges.Database
                     }
                     queryStr.Append( QuoteIdentifier(input.Fields[i]) );
                     queryStr.Append("=");
-                    string value = input.FieldValues[i];
-                    if (value[0] == '\'' && value[value.Length - 1] == '\'')
-                    {
-                        value = "'" + OblaLor.Tools.N49Tools.MakeSQLSafe(value.Substring(1, value.Length - 2)) + "'";
-                    }
-                    else
-                    {
-                        value = OblaLor.Tools.N49Tools.MakeSQLSafe(value);
-                    }
-                    queryStr.Append( value );
+                    queryStr.Append( MakeValueSafe(input.FieldValues[i]) );
                 }
 
                 //Do the ouput fields
@@ -164,7 +155,7 @@ namespace LorraTo.Bridges.Database
 
                 //Do the filter as well
                 queryStr.Append(" WHERE ");
-                queryStr.Append(CheckFilter(input.Filter));
+                queryStr.Append(CheckSqlSafe(input.Filter));
                 
                 return queryStr.ToString();
             }

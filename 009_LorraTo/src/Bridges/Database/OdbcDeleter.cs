@@ -99,7 +99,7 @@ namespace LorraTo.Bridges.Database
 
             //Do the filter as well
             queryStr.Append(" WHERE ");
-            queryStr.Append(CheckFilter(input.Filter));
+            queryStr.Append(CheckSqlSafe(input.Filter));
 
             return queryStr.ToString();
         }

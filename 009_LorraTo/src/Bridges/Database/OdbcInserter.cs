@@ -128,17 +128,7 @@ namespace LorraTo.Bridges.Database
 
             for (int index = 0; index < fieldValues.Length; index++ )
             {
-                var fieldValue = fieldValues[index];
-                if (fieldValue[0] == '\'' && fieldValue[fieldValue.Length - 1] == '\'')
-                {
-                    fieldValue = fieldValue.Substring(1, fieldValue.Length - 2);
-                    fieldValue = string.Format("'{0}'", N49Tools.MakeSQLSafe(fieldValue));
-                }
-                else
-                {
-                    fieldValue = N49Tools.MakeSQLSafe(fieldValue);
-                }
-                fieldValues[index] = fieldValue;
+                fieldValues[index] = MakeValueSafe(fieldValues[index]);
             }
 
             foreach (string field in command.Fields)

@@ -254,10 +254,7 @@ namespace LorraTo.Bridges.Database
 
             //Create the query string.
             sql = GetQueryString();
-            if (!IsSqlSafe(sql))
-            {
-                throw new Exception("Potentially unsafe SQL query detected.  Transaction Cancelled\r\nQuery: " + sql);
-            }
+            CheckSqlSafe(sql);
             
             try
             {
@@ -332,10 +329,7 @@ namespace LorraTo.Bridges.Database
             retVal.Append(" ORDER BY ");
             retVal.Append(this.GetKeySortStr(""));
 
-            if (!IsSqlSafe(retVal.ToString()))
-            {
-                throw new Exception("Potentially unsafe SQL query detected.  Transaction Cancelled\r\nQuery: " + retVal.ToString());
-            }
+            CheckSqlSafe(retVal.ToString());
 
             int rowCt = 0;
             using (OdbcConnection con = new OdbcConnection(Settings.GetConnectionString()))

@@ -72,16 +72,7 @@ namespace LorraTo.Bridges.Database {
 					sb.Append(update.Fields[i]);
 					sb.Append("=");
 
-					string value = update.FieldValues[i];
-
-					if (value[0] == '\'' && value[value.Length-1] == '\'') {
-						value = value.Substring(1, value.Length - 2);
-						value = String.Format("'{0}'", N49Tools.MakeSQLSafe(value));
-					} else {
-						value = N49Tools.MakeSQLSafe(value);
-					}
-
-					sb.Append(value);
+					sb.Append(MakeValueSafe(update.FieldValues[i]));
 				}
 
 				XmlNode output = doc.SelectSingleNode("//XML/OUTPUT");
@@ -104,7 +95,7 @@ namespace LorraTo.Bridges.Database {
 				}
 
 				sb.Append(" WHERE ");
-                sb.Append(CheckFilter(update.Filter));
+                sb.Append(CheckSqlSafe(update.Filter));
 
 				return sb.ToString();
 

@@ -110,6 +110,20 @@ namespace Connect.Tests.Sage300Core
 
             Assert.Empty(Errors(mgr));
             Assert.Equal(0, serializer.Deserialize(read, mgr).SelectNodes("/Results/AR0024").Count);
+
+            // Deleting an optional field of the customer that is gone stops, and does not make the customer again.
+            Assert.Contains("Deletion terminated because parent was not found.", Assert.Single(Errors(serializer.Serialize("<XML><AR0024 keys=\"IDCUST\">"
+                + "<IDCUST>C2001</IDCUST><CUSTNAME>Cedar Supplies Ltd</CUSTNAME><AR0400 keys=\"IDCUST OPTFIELD\" delete=\"1\"><IDCUST>C2001</IDCUST><OPTFIELD>REGION</OPTFIELD></AR0400></AR0024></XML>"))));
+            Assert.Equal(0, serializer.Deserialize(read, mgr).SelectNodes("/Results/AR0024").Count);
+
+            // A key with an ampersand finds its record the second time.
+            ErrorManager ampersand = new ErrorManager();
+            const string supply = "<AR0024 keys=\"IDCUST\"><IDCUST>B&amp;B1</IDCUST><CUSTNAME>{0}</CUSTNAME></AR0024>";
+            serializer.Serialize(Xml(string.Format(supply, "B&amp;B Supply")), ampersand);
+            serializer.Serialize(Xml(string.Format(supply, "B&amp;B Supply Ltd")), ampersand);
+            Assert.Empty(Errors(ampersand));
+            Assert.Equal("B&B Supply Ltd", serializer.Deserialize(Xml("<AR0024 keys=\"IDCUST\"><IDCUST>B&amp;B1</IDCUST><CUSTNAME/></AR0024>").OwnerDocument, ampersand)
+                .SelectSingleNode("/Results/AR0024/CUSTNAME").InnerText);
         }
 
         [Fact]
@@ -135,6 +149,10 @@ namespace Connect.Tests.Sage300Core
 
             Assert.Contains("CREDITLIM", Assert.Single(Errors(stopped)));
             Assert.Same(node["CREDITLIM"], stopped.Messages.Single(m => m.Type == N49Message.MessageType.Error).Parameters["node"]);
+            // A forced field stops the record the same way.
+            stopped = new ErrorManager();
+            serializer.Serialize(Xml(string.Format(customer, "C3003").Replace("<CREDITLIM>", "<CREDITLIM force=\"1\">")), stopped);
+            Assert.Contains("CREDITLIM", Assert.Single(Errors(stopped)));
 
             XmlDocument results = serializer.Deserialize(Xml("<AR0024 browse=\"IDCUST &gt;= &quot;C3001&quot;\"><IDCUST/><CUSTNAME/></AR0024>").OwnerDocument, new ErrorManager());
             Assert.Equal(new[] { "C3001" }, results.SelectNodes("/Results/AR0024/IDCUST").Cast<XmlNode>().Select(n => n.InnerText));

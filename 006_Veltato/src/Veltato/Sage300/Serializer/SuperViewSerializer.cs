@@ -642,14 +642,14 @@ namespace Veltato.Sage300.Serializer
 
                         // Every listed key must exist as a child element, otherwise the lookup
                         // aborts with an exception.
-                        SetFieldValue(dataSource, sKey, nodeTarget.SelectSingleNode(sKey).InnerXml);
+                        SetFieldValue(dataSource, sKey, nodeTarget.SelectSingleNode(sKey).InnerText);
                     }
 
                     read = dataSource.Read();
                 }
                 else if (!String.IsNullOrWhiteSpace(this.KeyFieldName) && nodeTarget.SelectSingleNode(this.KeyFieldName) != null)
                 {
-                    SetFieldValue(dataSource, this.KeyFieldName, nodeTarget.SelectSingleNode(this.KeyFieldName).InnerXml);
+                    SetFieldValue(dataSource, this.KeyFieldName, nodeTarget.SelectSingleNode(this.KeyFieldName).InnerText);
                     WritePerformanceLog("Begin read");
                     read = dataSource.Read();
                     WritePerformanceLog("Finished Read");
@@ -661,10 +661,9 @@ namespace Veltato.Sage300.Serializer
             }
             if (!read)
             {
-                // The XPath searches the whole document from its root for any delete flag, not
-                // just this subtree. Any unmatched record in a document that contains a delete
-                // therefore aborts.
-                XmlNode hasDelete = nodeTarget.SelectSingleNode(String.Format("/{0}//*[@delete]", nodeTarget.Name));
+                // An unmatched record with a delete flag anywhere below it aborts, as there is no
+                // parent to delete from.
+                XmlNode hasDelete = nodeTarget.SelectSingleNode(".//*[@delete]");
                 if (hasDelete != null)
                 {
                     throw new Exception("Deletion terminated because parent was not found.");
@@ -864,6 +863,11 @@ namespace Veltato.Sage300.Serializer
                         }
                         catch (Exception ex)
                         {
+                            // Without ContinueOnError the outer handler stops the record.
+                            if (!ContinueOnError)
+                            {
+                                throw;
+                            }
                             // When the failure left no session errors, the plain set is retried
                             // once. Any exception from that retry goes to the outer handler.
                             if (!AddErrors(dataSource.Session, ex, mgr))

@@ -33,7 +33,7 @@ namespace BrataVio
         }
 
         /// <summary>
-        /// Returns null when Connect reports failure.
+        /// Returns null when the database type has no connection class or Connect reports failure.
         /// </summary>
         public static N49Connection Create(N49ConnectionType type, object[] parameters)
         {
@@ -109,6 +109,10 @@ namespace BrataVio
             }
 
             conn = GetConnectionType(type, conInfo);
+            if (conn == null)
+            {
+                return null;
+            }
             // ConnectionInfo is assigned before Connect because the connection is built from it.
             conn.ConnectionInfo = conInfo;
             bool bRetVal = conn.Connect();

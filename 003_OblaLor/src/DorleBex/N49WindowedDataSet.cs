@@ -431,7 +431,10 @@ namespace DorleBex
         public bool Update()
         {           
             int rowCounter = 0;
-            IEnumerator ie=mCursor.List.GetEnumerator();
+            // Deleted rows have left the cursor's list, so they are taken from the table.
+            ArrayList rows = new ArrayList(mCursor.List);
+            rows.AddRange(new DataView((DataTable)mCursor.DataSource, null, null, DataViewRowState.Deleted));
+            IEnumerator ie=rows.GetEnumerator();
             
             while(ie.MoveNext()){
                 DataRowView drv=(DataRowView) ie.Current;
@@ -488,7 +491,7 @@ namespace DorleBex
 
         public bool RemoveRow(IDataRow row)
         {
-            mCursor.RemoveCurrent();
+            ((OblaLor.Tools.AccpacDataRow)row).m_row.Delete();
             return true;
         }
 
@@ -1401,11 +1404,13 @@ namespace DorleBex
                 FieldList flds = new FieldList();
                 Field fld;
                 int Index = 0;
-                foreach (object val in row.ItemArray)
+                // A deleted row keeps only its original values.
+                DataRowVersion version = row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Default;
+                foreach (DataColumn col in row.Table.Columns)
                 {
                     fld = new Field();
                     fld.FieldName = row.Table.Columns[Index].ColumnName;
-                    fld.FieldValue = val;
+                    fld.FieldValue = row[col, version];
                     fld.SetFieldType(row.Table.Columns[Index].DataType);
                     fld.KeyField = IsFieldKey(row.Table.Columns[Index].ColumnName);
                     flds.Add(fld);

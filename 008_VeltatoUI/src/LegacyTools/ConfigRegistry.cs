@@ -243,6 +243,11 @@ namespace Veltato.UI.LegacyTools
         {
             //	get the registry for this application
             RegistryKey objKey = Registry.CurrentUser.OpenSubKey(cREGKEY_VELTATO + @"\" + Application.ProductName, true);
+            //	nothing was saved yet, so there is nothing to delete
+            if (objKey == null)
+            {
+                return;
+            }
             //	delete the specified subkey
             objKey.DeleteSubKey(strSubkey);
             //	close the subkey

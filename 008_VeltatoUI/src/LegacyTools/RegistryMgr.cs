@@ -114,6 +114,11 @@ namespace Veltato.UI.LegacyTools
         {
             //	get the registry for this application
             RegistryKey objKey = Registry.CurrentUser.OpenSubKey(mRoot + @"\" + Application.ProductName, true);
+            //	nothing was saved yet, so there is nothing to delete
+            if (objKey == null)
+            {
+                return;
+            }
             //	delete the specified subkey
             objKey.DeleteSubKeyTree(strSubkey);
             //	close the subkey

@@ -105,6 +105,8 @@ namespace Connect.Tests.OblaLor
 
             Assert.Null(conn);
             Assert.Equal(new[] { "Error.", "" }, shown); // the retry question, then "Login failed."
+            // A database type with no connection class gives no connection either.
+            Assert.Null(N49ConnectionFactory.Create(N49ConnectionType.ManualConnection, new ManualConnectionInfo { Location = "SAMLTD", DBType = DatabaseType.ORACLE }));
         }
     }
 }

@@ -69,5 +69,27 @@ namespace Connect.Tests.OblaLorLibrary
             conn.ExecuteQuery(new Query("INSERT INTO N49NOTES VALUES (1, 'first')"));
             Assert.ThrowsAny<Exception>(() => conn.ExecuteQuery(new Query("INSERT INTO N49NOTES VALUES (1, 'again')")));
         }
+
+        [Fact]
+        public void TheWindowedDataSetRemovesAndDeletesTheGivenRow()
+        {
+            // Its loads complete on the thread that started them, as on a form's thread.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+            N49Connection windowed = N49ConnectionFactory.Create(N49ConnectionType.AccpacWindowedConnection, null);
+            DorleBex.N49WindowedDataSet page = (DorleBex.N49WindowedDataSet)windowed.OpenQuery(new Query("SELECT IDCUST, CUSTNAME FROM ARCUS ORDER BY IDCUST") { TableName = "ARCUS" });
+            page.MoveFirst();
+            IDataRow first = page.CurrentRow;
+            page.MoveNext();
+            Assert.True(page.RemoveRow(first));
+            Assert.Equal("C1002", page["IDCUST"].ToString().Trim());
+            page.MoveFirst();
+            Assert.Equal("C1002", page["IDCUST"].ToString().Trim());
+            // Saving deletes it from the table.
+            Assert.True(page.Update());
+            IReader reader = conn.OpenQueryReadOnly(new Query("SELECT CUSTNAME FROM ARCUS WHERE IDCUST = 'C1001'"));
+            Assert.False(reader.Read());
+            reader.Close();
+            windowed.Close();
+        }
     }
 }

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Connect.Tests.OblaLorLibrary
 {
-    /// <summary>003's tools that need no host: the query builder's delete statement, the socket communicator, Encryptor, DateFormatter, IniFile.</summary>
+    /// <summary>003's tools that need no host: the query builder's delete statement, the socket communicator, Encryptor, DateFormatter, IniFile, RegistryMgr.</summary>
     public class ToolTests
     {
         static WhereCondition IdIs(string id)
@@ -76,6 +76,17 @@ namespace Connect.Tests.OblaLorLibrary
             IniFile ini = IniFile.GetInstance(file);
             Assert.Equal("127.0.0.1,14330", ini.GetFieldValue("DATABASE.server"));
             Assert.Equal(string.Empty, ini.GetFieldValue("DATABASE.PORT"));
+        }
+
+        [Fact]
+        public void TheRegistryMgrDeletesASavedSubkeyAndNothingBeforeASave()
+        {
+            RegistryMgr registry = new RegistryMgr("N49Test" + Guid.NewGuid().ToString("N"));
+            registry.DeleteSubKey("Grid"); // nothing saved yet
+            registry.SetRegistryValue("Grid", "WIDTH", 120);
+            Assert.Equal(120, registry.GetRegistryValue("Grid", "WIDTH", 0));
+            registry.DeleteSubKey("Grid");
+            Assert.Equal(0, registry.GetRegistryValue("Grid", "WIDTH", 0));
         }
     }
 }

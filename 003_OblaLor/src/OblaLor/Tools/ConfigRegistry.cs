@@ -208,6 +208,10 @@ namespace OblaLor.Tools
             RegistryKey key = Registry.CurrentUser.OpenSubKey(cREGKEY_VELTATO + @"\" +
                 Application.ProductName,
                 true);
+            if (key == null)
+            {
+                return;
+            }
             key.DeleteSubKey(strSubkey);
             key.Close();
         }

@@ -101,14 +101,17 @@ namespace OblaLor.Tools
         }
 
         /// <summary>
-        /// Expects the product key to exist already. If OpenSubKey finds nothing it returns null,
-        /// and the call below throws.
+        /// Does nothing when the product key does not exist yet, as nothing was saved.
         /// </summary>
         public void DeleteSubKey(string strSubkey)
         {
             RegistryKey key = Registry.CurrentUser.OpenSubKey(mRoot + @"\" +
                 Application.ProductName,
                 true);
+            if (key == null)
+            {
+                return;
+            }
             key.DeleteSubKey(strSubkey);
             key.Close();
         }
